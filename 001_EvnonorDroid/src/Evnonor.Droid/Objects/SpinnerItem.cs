@@ -1,0 +1,8 @@
+namespace Evnonor.Droid.Global
+{
+    public class SpinnerItem
+    {
+        public string Value { get; set; }
+        public string Text { get; set; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace DalreNia.Enums
+{
+    public enum ColorCheckType {  Color, Gray }
+}

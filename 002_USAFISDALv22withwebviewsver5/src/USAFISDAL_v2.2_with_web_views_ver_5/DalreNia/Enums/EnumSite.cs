@@ -1,0 +1,7 @@
+namespace DalreNia.Enums
+{
+    public enum Site
+    {
+        Evnonor = 1
+    }
+}
