@@ -204,7 +204,7 @@ namespace Evnonor.Droid.Fragments
                 }
                 
 
-                ResultImageUpload result = await activeImage.SaveSmallPhoto(TypeOfID.Child, itemID, fileName);
+                ResultImageUpload result = await activeImage.SaveSmallPhoto(TypeOfID.ChildID, itemID, fileName);
                 if (!IsAdded)
                 {
                     return;
@@ -994,7 +994,7 @@ namespace Evnonor.Droid.Fragments
             }
             else
             {
-                image.PictureStatus = PictureStatus.None;
+                image.PictureStatus = PictureStatus.Missing;
                 mAdapter.mChildDataList.Add(new DalreNia.ModelEntities.ChildInformation());
             }
 
@@ -1018,7 +1018,7 @@ namespace Evnonor.Droid.Fragments
             }
             else
             {
-                image.PictureStatus = PictureStatus.None;
+                image.PictureStatus = PictureStatus.Missing;
                 FormValidation.ShowImageMissing(image, image.ImageStatusMsg);
             }
             return view;

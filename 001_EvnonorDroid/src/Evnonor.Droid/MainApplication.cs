@@ -6,7 +6,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using DalreNia;
-using DalreNia.ImageInfo;
 using Plugin.CurrentActivity;
 using Android.Graphics;
 using Android.Util;
@@ -17,7 +16,6 @@ using Evnonor.Droid.myActivity;
 using Evnonor.Droid.Global;
 using Android.Content.PM;
 using DalreNia.ModelEntities;
-using DalreNia.PrivateData;
 
 namespace Evnonor.Droid
 {

@@ -12,7 +12,6 @@ using Evnonor.Droid.ModelEntities;
 using DalreNia;
 using DalreNia.Enums;
 using DalreNia.LogError;
-using DalreNia.Misc;
 using DalreNia.ModelEntities;
 
 namespace Evnonor.Droid.Fragments

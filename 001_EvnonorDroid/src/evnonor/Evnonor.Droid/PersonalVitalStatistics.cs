@@ -347,7 +347,7 @@ namespace Evnonor.Droid
                 mImage.Thumbnail = mImage.DecodeBitmapFromStream(mImage.ContentUri, MainApplication.PHOTO_MAX_SIZE, MainApplication.PHOTO_MAX_SIZE, mImage.FilePath);
 
                 //Save image
-                var resultUpload = await mImage.SaveSmallPhoto(TypeOfID.SpouseCard, mLoginModel.UniqueNum, fileName);
+                var resultUpload = await mImage.SaveSmallPhoto(TypeOfID.SpouseUnique, mLoginModel.UniqueNum, fileName);
 
                 mImage.DisposeSideResources();
 
@@ -1051,7 +1051,7 @@ namespace Evnonor.Droid
                 }
                 else
                 {
-                    mImage.PictureStatus = PictureStatus.NONE;
+                    mImage.PictureStatus = PictureStatus.Missing;
                     FormValidation.ShowImageMissing(mImage, mImage.ImageStatusMsg);
 
                 }

@@ -654,7 +654,7 @@ namespace Evnonor.Droid
                 //on server, just update it's true/false thumbnail status (the thumbnail can be changed
 
                 //since the last save, which means the image need to be updated)
-                await mImage.SaveSmallPhoto(TypeOfID.None, LoginModel.UniqueNum, photoname);
+                await mImage.SaveSmallPhoto(TypeOfID.ApplicantUnique, LoginModel.UniqueNum, photoname);
                 //display ok/fail and success mark/ error in the end (after upload finished)
                 mImage.DisposeSideResources();
             }
@@ -1315,7 +1315,7 @@ namespace Evnonor.Droid
                 {
                     //do the api call to get the applicant information
                     var client = new RestClient(MainApplication.PATH_API + "/Evnonor/GetApplicantInformation?typeOfID="
-                        + (int)TypeOfID.None);
+                        + (int)TypeOfID.ApplicantUnique);
                     var request = new RestRequest(Method.GET);
                     request.AddHeader("Authorization", "Basic " + LoginModel.AuthKey);
                     request.AddHeader("Content-Type", "application/json");
@@ -1467,7 +1467,7 @@ namespace Evnonor.Droid
                 else
                 {
                     //no photo yet, show the missing photo mark
-                    mImage.PictureStatus = PictureStatus.NotDefined;
+                    mImage.PictureStatus = PictureStatus.Missing;
                     FormValidation.ShowImageMissing(mImage, mImage.ImageStatusMsg);
                 }
 

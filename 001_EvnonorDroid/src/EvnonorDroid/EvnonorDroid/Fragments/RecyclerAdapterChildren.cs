@@ -212,7 +212,7 @@ namespace Evnonor.Droid.Fragments
             }
             else
             {
-                img.PictureStatus = PictureStatus.UnUpload;
+                img.PictureStatus = PictureStatus.Missing;
                 FormValidation.ShowImageMissing(img, img.ImageStatusMsg);
             }
             if (img.CanUpload)

@@ -857,7 +857,7 @@ namespace Droid.Extensions
         public static bool GetIfToDisable(this FormStatus formStatus)
         {
             bool disable = false;
-            if (formStatus == FormStatus.Complete || formStatus == FormStatus.Approved || formStatus == FormStatus.FinalDenegative || formStatus == FormStatus.FinalPositive || formStatus == FormStatus.InProcess || formStatus == FormStatus.Postponed || formStatus >= FormStatus.FinalPositiveIbcPaid)
+            if (formStatus == FormStatus.CompleteForm || formStatus == FormStatus.Approved || formStatus == FormStatus.FinalDenegative || formStatus == FormStatus.FinalPositive || formStatus == FormStatus.InProcess || formStatus == FormStatus.Postponed || formStatus >= FormStatus.FinalPositiveIbcPaid)
                 disable = true;
             return disable;
         }
@@ -883,9 +883,9 @@ namespace Droid.Extensions
                 IsColor = true;
 
             //check the location of color
-            if (colorCheckType == ColorCheckType.IsColorImg)
+            if (colorCheckType == ColorCheckType.Color)
                 isColorCheck = IsColor;
-            else if (colorCheckType == ColorCheckType.IsNotColorImg)
+            else if (colorCheckType == ColorCheckType.Gray)
                 isColorCheck = !IsColor;
 
             return isColorCheck;

@@ -22,6 +22,34 @@ namespace DalreNia.Enums
         Step2_ExtraDocumentsReceived = 24,
         Step2_ApplicationCompleted = 29,
 
+        //Welcome screen statuses: form incomplete
+        Autosaved = 30,
+        AutotriggeredEmailSent = 31,
+        EmailSent = 32,
+        EmailResent = 33,
+        AutosavedLL = 34,
+        //cancelled
+        BecauseOfYourNationality = 35,
+        Cancelled = 36,
+        //form submitted
+        Pending = 37,
+        PendingLL = 38,
+        Leads = 39,
+        Sales_Up = 40,
+        Apply_Sent = 41,
+        Apply_Resent = 42,
+        Visa_Info = 43,
+        Eligibility_Yes = 44,
+        Eligibility_No = 45,
+        Critical = 46,
+        //final stages: the form can no longer be changed
+        Approved = 50,
+        FinalDenegative = 51,
+        FinalPositive = 52,
+        InProcess = 53,
+        Postponed = 54,
+        FinalPositiveIbcPaid = 100,      // this and every status above it are final
+
         MissingApplicantPicture = 86           // only used for internal reporting on mobile apps and WCF website
     }
 }

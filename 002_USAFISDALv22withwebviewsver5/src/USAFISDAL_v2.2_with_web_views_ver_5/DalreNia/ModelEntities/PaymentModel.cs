@@ -1,0 +1,6 @@
+namespace DalreNia.ModelEntities
+{
+    public class PaymentModel
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace DalreNia.ModelEntities
+{
+    public class ScribeToken
+    {
+        public string Token { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using DalreNia.Enums;
+
+namespace DalreNia.ModelEntities
+{
+    public class UpdateTabResult
+    {
+        public bool Result { get; set; }
+        public FormStatus Status { get; set; }
+    }
+}
