@@ -876,7 +876,7 @@ namespace Evnonor.Droid.Fragments
             //Gender male, femala, private
             Spinner mGender = view.FindViewById<Spinner>(Resource.Id.spinnerGender);
             TextView mGenderError = view.FindViewById<TextView>(Resource.Id.txtErrGender);
-            InitSpinner(mGender, mGenderError, Resource.Array.Gender);
+            InitSpinner(mGender, mGenderError, Resource.Array.genders);
           
             //Birth date spinners
             TextView birthDateError = view.FindViewById<TextView>(Resource.Id.txtErrBirthDate);
@@ -946,10 +946,10 @@ namespace Evnonor.Droid.Fragments
             mChildrenCount++;
 
             //Init with data from server
-            InitSpinnerGroup(mBirthDateDay, birthDateErrorEnabled, Resource.Array.BirthDateDay, birthdateSpinners);
-            InitSpinnerGroup(mBirthDateMonth, birthDateErrorEnabled, Resource.Array.BirthDateMonth, birtDateSpinnersMonth);
+            InitSpinnerGroup(mBirthDateDay, birthDateErrorEnabled, Resource.Array.days, birthdateSpinners);
+            InitSpinnerGroup(mBirthDateMonth, birthDateErrorEnabled, Resource.Array.months, birtDateSpinnersMonth);
             InitSpinnerGroupYear(mBirthDateYear, birthDateErrorEnabled, Resource.String.Year, birtDateSpinnersYear);
-            InitSpinner(mBirthCountry, mBirthCountryError, Resource.Array.Countries);
+            InitSpinner(mBirthCountry, mBirthCountryError, Resource.Array.countries);
 
             if (info != null)
             {

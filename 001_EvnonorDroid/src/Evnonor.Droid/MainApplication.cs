@@ -30,6 +30,10 @@ namespace Evnonor.Droid
         public static readonly int VIEW_FILE_MIN_MEMORY_SIZE = 5;
         public static readonly int APP_MIN_MEMORY_SIZE = 50;
 
+        // the values of the genders list
+        public static readonly int Male = 1;
+        public static readonly int Female = 2;
+
         public bool RememberMe { get; set; }
 
         public static string PATH_REGISTER = "https://payments.service.example/api/register";

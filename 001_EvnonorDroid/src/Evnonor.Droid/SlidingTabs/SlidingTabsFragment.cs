@@ -223,7 +223,7 @@ namespace Evnonor.Droid.SlidingTabLayout
 		bool CheckIsObjectInHistory(Java.Lang.Object objectValue)
 		{
 			//// true si elle est bien dans l'histo
-			if ((mSkipSpouse && objectValue is Evnonor.Droid.Fragments.Spouse) || (mSkipChild && objectValue is Evnonor.Droid.Fragments.Child)) return false;
+			if ((mSkipSpouse && objectValue is SpouseInfo) || (mSkipChild && objectValue is Evnonor.Droid.Fragments.Child)) return false;
 			return true;
 		}
 	}

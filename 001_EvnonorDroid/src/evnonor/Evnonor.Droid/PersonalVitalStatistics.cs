@@ -13,7 +13,6 @@ using System.ComponentModel;
 using System.IO;
 using DalreNia.Enums;
 using Evnonor.Droid.Global;
-using Evnonor.Droid.Dialogs;
 using Evnonor.Droid.ModelEntities;
 using Droid.Extensions;
 using RestSharp;
@@ -1130,8 +1129,8 @@ namespace Evnonor.Droid
             global::Droid.Extensions.Extensions.InitSpinner(mSpinnerGender, mTxtErrGender, Resource.Array.genders, mDisableMode, this);
             global::Droid.Extensions.Extensions.InitSpinner(mSpinnerBirthCountry, mTxtErrBirthCountry, Resource.Array.countries, mDisableMode, this);
 
-            global::Droid.Extensions.Extensions.InitSpinnerGroup(mBirthDateDay, mTxtErrBirthDate, Resource.Array.months, mListSpinnerGroup1, mDisableMode, this);
-            global::Droid.Extensions.Extensions.InitSpinnerGroup(mBirthDateMonth, mTxtErrBirthDate, Resource.Array.days, mListSpinnerGroup2, mDisableMode, this);
+            global::Droid.Extensions.Extensions.InitSpinnerGroup(mBirthDateDay, mTxtErrBirthDate, Resource.Array.days, mListSpinnerGroup1, mDisableMode, this);
+            global::Droid.Extensions.Extensions.InitSpinnerGroup(mBirthDateMonth, mTxtErrBirthDate, Resource.Array.months, mListSpinnerGroup2, mDisableMode, this);
             global::Droid.Extensions.Extensions.InitSpinnerFromAge(mBirthDateYear, mTxtErrBirthDate, Resource.Array.years, 21, this, mDisableMode, mListSpinnerGroup3);
             global::Droid.Extensions.Extensions.InitSpinner(mSpinnerNativityCountry, mTxtErNativityCountry, Resource.Array.countries, mDisableMode, this, true, Resource.String.mandatoryContinent);
             global::Droid.Extensions.Extensions.InitSpinner(mSpinnerResidenceCountry, mTxtErrResidenceCountry, Resource.Array.countries, mDisableMode, this, true, Resource.String.mandatoryResidenceCountry);

@@ -39,7 +39,7 @@ namespace Evnonor.Droid.Global
             {
                 try
                 {
-                    String URL = MainApplication.PATH_API + "//Evnonor/SaveSubscribeToken";
+                    String URL = MainApplication.PATH_API + "/Evnonor/SaveSubscribeToken";
                     var client = new RestClient(URL);
                     var request = new RestRequest(Method.POST);
                     request.AddHeader("Authorization", "Basic " + LoginModel.AuthKey);

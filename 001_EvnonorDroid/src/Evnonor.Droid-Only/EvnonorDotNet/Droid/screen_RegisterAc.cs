@@ -87,7 +87,7 @@ namespace Evnonor.Droid.myActivity
             mSpinnerBirthCountry = FindViewById<Spinner>(Resource.Id.spinnerBirthCounty);
             mTxtErrBirthCountry = FindViewById<TextView>(Resource.Id.txtErrBirthCountry);
             // init
-            mSpinnerBirthCountry.InitSpinner2(mTxtErrBirthCountry, Resource.Array.country, this);
+            mSpinnerBirthCountry.InitSpinner2(mTxtErrBirthCountry, Resource.Array.countries, this);
             // add to list
             mAllViews.Add(mSpinnerBirthCountry);
 
@@ -104,7 +104,7 @@ namespace Evnonor.Droid.myActivity
             mTxtErrTelephoneCode = FindViewById<TextView>(Resource.Id.txtErrTelephoneCode);
             mTxtErrTelephone = FindViewById<TextView>(Resource.Id.txtErrTelephone);
             // init
-            mSpinnerTelephone.InitSpinner2(mTxtErrTelephoneCode, Resource.Array.telephoneCode, this);
+            mSpinnerTelephone.InitSpinner2(mTxtErrTelephoneCode, Resource.Array.country_code, this);
             mTelephone.InitEditText(mTxtErrTelephone);
             // add to list
             mAllViews.Add(mTelephone);

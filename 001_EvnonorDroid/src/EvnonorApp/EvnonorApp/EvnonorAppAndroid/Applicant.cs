@@ -18,6 +18,7 @@ using Android.Support.V4.App;
 using RestSharp;
 using Evnonor.Droid.ModelEntities;
 using Fragment = Android.Support.V4.App.Fragment;
+using LogError = DalreNia.LogError;
 
 namespace Evnonor.Droid
 {

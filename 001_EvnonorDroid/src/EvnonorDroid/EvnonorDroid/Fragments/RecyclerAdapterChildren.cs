@@ -154,7 +154,7 @@ namespace Evnonor.Droid.Fragments
             InitEditText(view.mFirstName, view.mTxtErrFirstName, true, mDisableMode);
             InitEditText(view.mLastName, view.mTxtErrLastName, true, mDisableMode);
             InitEditText(view.mMiddleName, view.mTxtErrMiddleName, false, mDisableMode);
-            InitSpinner(view.mSpinnerGender, view.mTxtErrGender, Resource.Array.genderList, mFragment, mDisableMode);
+            InitSpinner(view.mSpinnerGender, view.mTxtErrGender, Resource.Array.genders, mFragment, mDisableMode);
             var birthDateMonthYear = new List<Spinner>();
             birthDateMonthYear.Add(view.mBirthDateMonth);
             birthDateMonthYear.Add(view.mBirthDateYear);
@@ -165,7 +165,7 @@ namespace Evnonor.Droid.Fragments
             birthDateDayYear.Add(view.mBirthDateDay);
             birthDateDayYear.Add(view.mBirthDateMonth);
             InitSpinnerGroup(view.mBirthDateDay, view.mTxtErrBirthDate, Resource.Array.days, birthDateMonthYear, mFragment, mDisableMode);
-            InitSpinnerGroup(view.mBirthDateMonth, view.mTxtErrBirthDate, Resource.Array.month, birthDateDayMonth, mFragment, mDisableMode);
+            InitSpinnerGroup(view.mBirthDateMonth, view.mTxtErrBirthDate, Resource.Array.months, birthDateDayMonth, mFragment, mDisableMode);
             InitSpinnerGroupYear(view.mBirthDateYear, view.mTxtErrBirthDate, 2131165296, birthDateDayYear);
             InitSpinner(view.mSpinnerBirthCountry, view.mTxtErrBirthCountry, Resource.Array.countries, mFragment, mDisableMode);
             InitEditText(view.mBirthCity, view.mTxtErrBirthCity, true, mDisableMode);

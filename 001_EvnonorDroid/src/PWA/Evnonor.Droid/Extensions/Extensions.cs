@@ -132,7 +132,7 @@ namespace Droid.Extensions
         /// <param name="arrayId"></param>
         /// <param name="disableMode"></param>
         /// <param name="promptId"></param>
-        public static void InitSpinner2(this Android.Widget.Spinner spinner, TextView errMsg, int arrayId, Activity context, bool disableMode, int? promptId)
+        public static void InitSpinner2(this Android.Widget.Spinner spinner, TextView errMsg, int arrayId, Activity context, bool disableMode = false, int? promptId = null)
         {
             string prompt = null;
             if (promptId != null)
@@ -372,7 +372,7 @@ namespace Droid.Extensions
         /// </summary>
         /// <param name="editTxt"></param>
         /// <param name="errMsg"></param>
-        public static void InitEditText(this EditText editTxt, TextView errMsg, bool isRequired, bool disableMode, string initialValue)
+        public static void InitEditText(this EditText editTxt, TextView errMsg, bool isRequired = true, bool disableMode = false, string initialValue = null)
         {
             editTxt.Typeface = FontsAccess.MainFont;
             if (!disableMode & isRequired)
@@ -476,7 +476,7 @@ namespace Droid.Extensions
         /// <param name="arrayId"></param>
         /// <param name="fr"></param>
         /// <param name="disableMode"></param>
-        public static void InitSpinner(this Android.Widget.Spinner spinner, TextView errMsg, int arrayId, bool disableMode, Android.Support.V4.App.Fragment fr, bool required, int? resPrompt = null)
+        public static void InitSpinner(this Android.Widget.Spinner spinner, TextView errMsg, int arrayId, bool disableMode, Android.Support.V4.App.Fragment fr, bool required = true, int? resPrompt = null)
         {
             var arrayItems = fr.Resources.GetStringArray(arrayId);
             var spinItems = GetSpinnerItems(arrayItems);

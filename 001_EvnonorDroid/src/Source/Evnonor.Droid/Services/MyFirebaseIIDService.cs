@@ -46,6 +46,7 @@ namespace Evnonor.Droid.Services
 
         void SendRegistrationToServer(string token)
         {
+            Proxy.SaveSubscribeToken(new DalreNia.ModelEntities.ScribeToken { Token = token });
         }
     }
 }

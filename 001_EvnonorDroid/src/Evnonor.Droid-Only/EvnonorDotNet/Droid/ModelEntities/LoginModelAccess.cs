@@ -69,6 +69,14 @@ namespace Evnonor.Droid.ModelEntities
         }
 
         /// <summary>
+        /// Forgets the login model (log out).
+        /// </summary>
+        public static void ClearLoginModel()
+        {
+            Instance.InstanceLoginData = null;
+        }
+
+        /// <summary>
         /// gives the online instance of the login with out password model.
         /// </summary>
         public static void RefreshLoginModel()

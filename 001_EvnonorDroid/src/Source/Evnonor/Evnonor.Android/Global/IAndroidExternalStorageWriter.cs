@@ -1,0 +1,7 @@
+namespace Evnonor.Droid.Global
+{
+    public interface IAndroidExternalStorageWriter
+    {
+        string CreateFile(string filename, byte[] bytes);
+    }
+}
