@@ -10,6 +10,7 @@ using DalreNia.LogError;
 using System.Collections.Generic;
 using Android.Content;
 using Android.App;
+using RestSharp;
 using System;
 
 namespace Evnonor.Droid

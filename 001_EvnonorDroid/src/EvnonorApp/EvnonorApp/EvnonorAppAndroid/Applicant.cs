@@ -1,6 +1,7 @@
 using Droid.Extensions;
 using Android.App;
 using Android.OS;
+using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using DalreNia;
@@ -864,7 +865,7 @@ namespace Evnonor.Droid
                 Activity.ShowAlert(GetString(Resource.String.please_wait), GetString(Resource.String.need_to_wait));
                 return;
             }
-            int memory = Activity.GetMemory();
+            int memory = (int)Activity.GetMemory();
             if (memory < MainApplication.UPLOAD_FILE_MIN_MEMORY_SIZE)
             {
                 Activity.ShowAlert(GetString(Resource.String.less_memory_lbl), GetString(Resource.String.less_memory_msg));
@@ -1547,7 +1548,7 @@ namespace Evnonor.Droid
                 Activity.ShowAlert(GetString(Resource.String.please_wait), GetString(Resource.String.need_to_wait));
                 return;
             }
-            int memory = Activity.GetMemory();
+            int memory = (int)Activity.GetMemory();
             if(memory < MainApplication.UPLOAD_PHOTO_MIN_MEMORY_SIZE)
             {
                 Activity.ShowAlert(GetString(Resource.String.less_memory_lbl), GetString(Resource.String.less_memory_msg));
