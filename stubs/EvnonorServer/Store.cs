@@ -129,11 +129,12 @@ namespace EvnonorServer
             if (LeftOutBirthCountries.Contains(birthCountry))
                 return new RegisterResult { Succeeded = true, Url = "/eligibilitytest?country=" + birthCountry };
 
+            // the login page takes passwords of 1 to 5 characters
             const string chars = "abcdefghjkmnpqrstuvwxyz23456789";
             var account = new Account
             {
                 Unique = mNextUnique++, Email = form["utm_email"].Trim(), AuthKey = Guid.NewGuid().ToString("N"),
-                Password = new string(Enumerable.Range(0, 8).Select(i => chars[mRandom.Next(chars.Length)]).ToArray()),
+                Password = new string(Enumerable.Range(0, 5).Select(i => chars[mRandom.Next(chars.Length)]).ToArray()),
                 Spouse = new ApplicantInformation { ImageStatus = PictureStatus.Missing },
                 Contact = new ContactDetailsInformation
                 {
@@ -178,6 +179,9 @@ namespace EvnonorServer
             };
             if (spouse) { account.Spouse = saved; account.SpouseSaved = true; }
             else { account.Applicant = saved; account.ApplicantSaved = true; }
+            // each child the applicant declares gets a record for the children tab to fill
+            while (!spouse && account.Children.Count < saved.NumChildren)
+                account.Children.Add(new ChildInformation { ChildID = mNextChildId++, Unique = account.Unique.ToString(), ImageStatus = PictureStatus.Missing });
             return new UpdateTabResult { Result = true, Status = account.Status };
         }
 
