@@ -25,6 +25,8 @@ namespace Evnonor.Example
         public Session(int latestVersion = 1, int mustUpdate = 1, TextWriter mailLog = null)
         {
             HttpCounter.Listen();
+            // the app's RestSharp calls block pool threads while they wait: give them threads at once, as a device would
+            ThreadPool.SetMinThreads(32, 32);
             Server = ApiServer.Start(0, latestVersion, mustUpdate, mailLog);
             MainApplication.PATH_API = Server.ApiUrl;
             MainApplication.PATH_REGISTER = Server.RegisterUrl;
@@ -35,6 +37,9 @@ namespace Evnonor.Example
         /// <summary>Starts the app afresh on the same data folder, as after the process was killed.</summary>
         public void Restart()
         {
+            // what a new process would not remember
+            Evnonor.Droid.ModelEntities.LoginModelAccess.ClearLoginModel();
+            WelcomeFragment.ClearCache();
             AndroidHost.Start(typeof(MainApplication).Assembly, DataDir);
             Settle();
         }
