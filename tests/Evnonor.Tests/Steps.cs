@@ -76,5 +76,31 @@ namespace Evnonor.Tests
                 new ImageWriter().WriteJpg(data, width, height, ColorComponents.RedGreenBlue, stream, 90);
             return path;
         }
+
+        /// <summary>Picks a photo from the gallery for the image view with this id.</summary>
+        public static void PickPhoto(Session s, string imageView, string file)
+        {
+            s.Tap(imageView);
+            s.Tap("btnGallery");
+            s.Pick(file);
+        }
+
+        /// <summary>On the applicant tab: a colour photo and the form of an applicant born on 31 December, saved.</summary>
+        public static void SaveApplicant(Session s, string maritalStatus, string children, string birthYear = "1990")
+        {
+            PickPhoto(s, "viewImg", Jpeg(true));
+            Assert.True(s.Until(() => s.Shown("minReviewTxt")));
+            s.Select("spinnerGender", "Female");
+            s.Select("spinnerBirthDateDay", "31");
+            s.Select("spinnerBirthDateMonth", "December");
+            s.Select("spinnerBirthDateYear", birthYear);
+            s.Type("txtBirthCity", "Berlin");
+            s.Select("spinnerNativityCountry", "Germany");
+            s.Select("spinnerMaritalStatus", maritalStatus);
+            s.Select("spinnerChildrens", children);
+            s.Select("spinnerResidenceCountry", "Germany");
+            s.Select("spinnerEducationLevel", "1");
+            s.Tap("btnSaveApplicant");
+        }
     }
 }
