@@ -185,9 +185,12 @@ namespace Android.Support.V4.View
                 if (adapter == null || adapter.Count == 0) return;
                 value = Math.Max(0, Math.Min(value, adapter.Count - 1));
                 bool changed = value != current;
+                bool smooth = changed && laidOut; // once laid out, a device scrolls to the page: settling, selected, then idle
                 current = value;
                 if (laidOut) Populate();
+                if (smooth) PageScrollStateChanged?.Invoke(this, new PageScrollStateChangedEventArgs(2));
                 if (changed) Selected();
+                if (smooth) Android.App.MainLoop.Post(() => PageScrollStateChanged?.Invoke(this, new PageScrollStateChangedEventArgs(0)));
             }
         }
 

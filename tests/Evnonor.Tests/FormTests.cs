@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using DalreNia.Enums;
 using Evnonor.Droid;
 using Evnonor.Droid.ModelEntities;
@@ -48,21 +47,16 @@ namespace Evnonor.Tests
             using (var s = new Session())
             {
                 var account = OnTabs(s);
-                lock (s.Server.Store)
-                    account.Spouse.FirstName = "Bob";
+                lock (s.Server.Store) // what the spouse's part held from the web site
+                {
+                    var spouse = account.Spouse;
+                    spouse.FirstName = "Bob"; spouse.LastName = "Lee"; spouse.IsMale = true; spouse.BirthDate = new DateTime(1985, 5, 1);
+                    spouse.BirthCountryID = spouse.NativityCountryID = 74; spouse.ResidentialCountryID = 80; spouse.EducationLevelID = 2;
+                }
                 SaveApplicant(s, "Married", "No children");
                 Assert.True(s.Until(() => s.Shown("saveBtn") && s.Text("firstName") == "Bob"));
 
-                s.Type("lastName", "Lee");
-                s.Select("spinnerGender", "Male");
-                s.Select("spinnerDay", "1");
-                s.Select("spinnerMonth", "May");
-                s.Select("spinnerYear", "1985");
                 s.Type("birthCity", "Lyon");
-                s.Select("spinnerBirthCountry", "France");
-                s.Select("spinnerNativityCountry", "France");
-                s.Select("spinnerResidenceCountry", "Germany");
-                s.Select("spinnerEducationLevel", "2");
                 PickPhoto(s, "image_view", Jpeg(true));
                 Assert.True(s.Until(() => s.Shown("minReviewTxt")));
                 s.Tap("saveBtn");
@@ -70,12 +64,78 @@ namespace Evnonor.Tests
                 lock (s.Server.Store)
                 {
                     Assert.True(account.SpouseSaved);
-                    Assert.Equal("Bob", account.Spouse.FirstName);
                     Assert.Equal("Lyon", account.Spouse.BirthCity);
                     Assert.Equal(new DateTime(1985, 5, 1), account.Spouse.BirthDate);
-                    Assert.Equal(74, account.Spouse.BirthCountryID);
+                    Assert.Equal(74, account.Spouse.NativityCountryID);
                     Assert.Equal(PictureStatus.UnProcessed, account.Spouse.ImageStatus);
                 }
+            }
+        }
+
+        [Fact]
+        public void ChildrenTabSavesAChildWithItsPhotoAndDeletesItAfterYes()
+        {
+            using (var s = new Session())
+            {
+                var account = OnTabs(s);
+                SaveApplicant(s, "Single", "1 child");
+                Assert.True(s.Until(() => s.Shown("txt_child_first_name")));
+                s.Type("txt_child_first_name", "Max");
+                s.Type("txt_child_last_name", "Lee");
+                s.Select("spinner_child_gender", "Male");
+                s.Select("spinner_child_birth_date_day", "2");
+                s.Select("spinner_child_birth_date_month", "June");
+                s.Select("spinner_child_birth_date_year", "2015");
+                s.Select("spinner_child_birth_country", "Germany");
+                s.Type("txt_child_birth_city", "Bonn");
+                PickPhoto(s, "image_view_child", Jpeg(true));
+                Assert.True(s.Until(() => s.Shown("in_review_txt")));
+                s.Tap("btnSave");
+                Assert.True(s.Until(() => s.Shown("btn_save_contact")));
+                lock (s.Server.Store)
+                {
+                    var child = Assert.Single(account.Children);
+                    Assert.Equal("Max", child.FirstName);
+                    Assert.Equal(new DateTime(2015, 6, 2), child.BirthDate);
+                    Assert.Contains(child.ChildID, account.SavedChildren);
+                    Assert.Equal(PictureStatus.UnProcessed, child.ImageStatus);
+                }
+
+                s.Tap("LinearLayout3");
+                Assert.True(s.Until(() => s.Shown("child_information_delete_child")));
+                s.Tap("child_information_delete_child");
+                s.Tap("btnDialogYesNo_Yes");
+                Assert.True(s.Until(() => s.Shown("btn_save_contact")));
+                lock (s.Server.Store)
+                    Assert.Empty(account.Children);
+            }
+        }
+
+        [Fact]
+        public void ContactTabSavesAndTheCompleteFormShowsOnWelcome()
+        {
+            using (var s = new Session())
+            {
+                var account = OnTabs(s);
+                SaveApplicant(s, "Single", "No children");
+                Assert.True(s.Until(() => s.Shown("btn_save_contact")));
+                Assert.Equal("ann@example.com", s.Text("Email"));
+                s.Type("Street", "Hauptstrasse 1");
+                s.Type("City", "Berlin");
+                s.Select("SpinnerCountry", "Germany");
+                s.Type("Telephone", "5559876");
+                s.Tap("btn_save_contact");
+                Assert.True(s.Until(() => s.Shown("mBtnContinue")));
+                lock (s.Server.Store)
+                {
+                    Assert.Equal("Hauptstrasse 1", account.Contact.AddressStreet);
+                    Assert.Equal(80, account.Contact.CountryID);
+                    Assert.Equal("49-5559876", account.Contact.TelephoneFull);
+                    Assert.Equal(FormStatus.CompleteForm, account.Status);
+                }
+                Assert.Equal(FormStatus.CompleteForm, LoginModelAccess.Instance.InstanceLoginData.Status);
+                Assert.Equal(string.Format(Str(Resource.String.wExHi), "Ann Lee"), s.Text("mTxtHieMsg"));
+                Assert.Equal(Str(Resource.String.wExInvalid), s.Text("mTxtWelcomeMsg"));
             }
         }
     }

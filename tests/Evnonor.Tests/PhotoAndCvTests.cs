@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Android.App;
+using DalreNia.Enums;
+using Evnonor.Droid;
+using Evnonor.Example;
+using Xunit;
+using static Evnonor.Tests.Steps;
+
+namespace Evnonor.Tests
+{
+    public class PhotoAndCvTests
+    {
+        [Fact]
+        public void ColourPhotoIsUploadedAndValidGreyIsRefusedCameraPhotoUploaded()
+        {
+            using (var s = new Session())
+            {
+                var account = OnTabs(s);
+                PickPhoto(s, "viewImg", Jpeg(true));
+                Assert.True(s.Until(() => s.Shown("minReviewTxt")));
+                Assert.Equal(Str(Resource.String.photoStatusInReview), s.Text("minReviewTxt"));
+                lock (s.Server.Store)
+                {
+                    Assert.NotNull(account.Applicant.Image);
+                    Assert.Equal(PictureStatus.UnProcessed, account.Applicant.ImageStatus);
+                }
+
+                PickPhoto(s, "viewImg", Jpeg(false));
+                Assert.True(s.Until(() => s.Shown("mPhotoErrTxt") && s.Text("mPhotoErrTxt") == Str(Resource.String.photoStatusNotValid)));
+                lock (s.Server.Store)
+                    Assert.Equal(PictureStatus.NotValid, account.Applicant.ImageStatus);
+
+                s.Tap("viewImg");
+                s.Tap("btnCamera");
+                s.Photo(Jpeg(true));
+                Assert.True(s.Until(() => s.Shown("minReviewTxt")));
+                lock (s.Server.Store)
+                    Assert.Equal(PictureStatus.UnProcessed, account.Applicant.ImageStatus);
+            }
+        }
+
+        [Fact]
+        public void CvIsUploadedWrittenToStorageAfterPermissionAndViewed()
+        {
+            using (var s = new Session())
+            {
+                var account = OnTabs(s);
+                var pdf = Path.Combine(Path.GetTempPath(), "evnonor-" + Guid.NewGuid().ToString("N") + ".pdf");
+                File.WriteAllText(pdf, "%PDF-1.4\n%%EOF\n");
+                s.Tap("buttonUploadFileApplicant");
+                s.Pick(pdf);
+                Assert.True(s.Until(() => AndroidHost.PendingPermissions != null));
+                lock (s.Server.Store)
+                {
+                    Assert.Equal("cv.pdf", account.ApplicantCV.FileName);
+                    Assert.Equal("%PDF-1.4\n%%EOF\n", Encoding.ASCII.GetString(Convert.FromBase64String(account.ApplicantCV.DataBase64String)));
+                }
+
+                s.Grant();
+                var stored = Directory.GetFiles(Path.Combine(s.DataDir, "external"), "CVa.pdf", SearchOption.AllDirectories).Single();
+                Assert.Equal(File.ReadAllBytes(pdf), File.ReadAllBytes(stored));
+
+                s.Tap("buttonViewFileApplicant");
+                var view = AndroidHost.Intents.Last();
+                Assert.Equal(Android.Content.Intent.ActionView, view.Action);
+                Assert.Equal("application/pdf", view.Type);
+                Assert.Equal(stored, view.Data.Path);
+            }
+        }
+    }
+}
