@@ -82,6 +82,7 @@ namespace Android.App
         public static void Start(Assembly app, string dataDir)
         {
             MainLoop.Clear();
+            View.layoutPending = false;
             foreach (var d in dialogs.ToList()) d.Hide();
             stack.Clear();
             PendingRequest = null;

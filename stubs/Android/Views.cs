@@ -270,7 +270,7 @@ namespace Android.Views
 
         public void ScrollTo(int x, int y) { ScrollX = x; ScrollY = y; }
 
-        static bool layoutPending;
+        internal static bool layoutPending; // reset by a restart, which drops the posted pass
 
         public void RequestLayout()
         {
