@@ -27,6 +27,7 @@ namespace Evnonor.Tests
                     s.Tap("buttonUploadFileApplicant");
                     s.Pick(file);
                     Assert.True(s.Until(() => AndroidHost.Toasts.Contains(message)), message);
+                    File.Delete(file);
                 }
                 lock (s.Server.Store)
                     Assert.Null(account.ApplicantCV);

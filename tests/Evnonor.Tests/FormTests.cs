@@ -23,7 +23,8 @@ namespace Evnonor.Tests
                 // under 21 on the last day of the year: the age error, and nothing saved
                 SaveApplicant(s, "Married", "1 child", (DateTime.Today.Year - 21).ToString());
                 Assert.Equal(Str(Resource.String.err_age_above21), s.Text("txtErrBirthDate2"));
-                Assert.False(account.ApplicantSaved);
+                lock (s.Server.Store)
+                    Assert.False(account.ApplicantSaved);
 
                 s.Select("spinnerBirthDateYear", "1990");
                 s.Tap("btnSaveApplicant");
