@@ -203,6 +203,7 @@ namespace Evnonor.Example
         public void Dispose()
         {
             Server.Dispose();
+            Directory.Delete(DataDir, true);
         }
 
         // Counts the HTTP calls in flight, through the runtime's HTTP diagnostics.

@@ -107,6 +107,7 @@ namespace Evnonor.Tests
                 s.Tap("child_information_delete_child");
                 s.Tap("btnDialogYesNo_Yes");
                 Assert.True(s.Until(() => s.Shown("btn_save_contact")));
+                Assert.False(s.Shown("LinearLayout3"));
                 lock (s.Server.Store)
                     Assert.Empty(account.Children);
             }

@@ -124,7 +124,17 @@ namespace Evnonor.Droid
                 GoToNextTab(applicant);
             };
             spouse.mGoToNextTabFromSpouse += (s, e) => GoToNextTab(spouse);
-            child.mGoToNextTab += (s, e) => GoToNextTab(child);
+            child.mGoToNextTab += (s, e) =>
+            {
+                if (e != null && !e.HasChildren)
+                {
+                    // no child left: the contact tab takes the children tab's place
+                    mTabs.getListAdapter().RemoveChildFragment(mTabs);
+                    mTabs.Tabs.HideTab(2);
+                }
+                else
+                    GoToNextTab(child);
+            };
             child.mStatusChanged += (s, e) => LoginModelAccess.RefreshLoginModel();
             contact.mGoToNextTabFromContact += (s, e) => StartActivity(new Intent(this, typeof(Welcome)));
 
