@@ -182,7 +182,6 @@ namespace Evnonor.Droid
             var prefs = Application.Context.GetSharedPreferences("EvnonorOrgData", FileCreationMode.Private);
             prefs.Edit().Remove("login").Commit();
             LoginModelAccess.ClearLoginModel();
-            Global.RememberMe = false;
             WelcomeFragment.ClearCache();
             Applicant.DestroyCache();
 
