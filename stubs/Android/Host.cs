@@ -89,6 +89,8 @@ namespace Android.App
             PendingPermissions = null;
             Killed = false;
             AppAssembly = app;
+            // a new data folder is a new install: its permissions start ungranted
+            if (DataDir != Path.GetFullPath(dataDir)) { granted.Clear(); denied.Clear(); }
             DataDir = Path.GetFullPath(dataDir);
             Directory.CreateDirectory(Path.Combine(DataDir, "shared_prefs"));
             Directory.CreateDirectory(Path.Combine(DataDir, "external"));

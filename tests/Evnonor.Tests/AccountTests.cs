@@ -141,12 +141,26 @@ namespace Evnonor.Tests
                 Assert.False(s.Shown("txtAboutUs"));
                 s.Tap("nav_home");
                 Assert.True(s.Until(() => s.Shown("btnSaveApplicant")));
+                // a spouse CV, stored on this device
+                SaveApplicant(s, "Married", "No children");
+                Assert.True(s.Until(() => s.Shown("saveBtn")));
+                s.Tap("mUploadFile");
+                s.Pick(Pdf());
+                Assert.True(s.Until(() => AndroidHost.PendingPermissions != null));
+                s.Grant();
 
                 s.Tap("nav_logout");
                 Assert.True(s.Until(() => AndroidHost.TopActivity is startpage && s.Shown("btn_login")));
                 Assert.Null(LoginModelAccess.Instance.InstanceLoginData.AuthKey);
                 s.Restart();
                 Assert.True(s.Shown("btn_menubar_login"));
+
+                // the next account's spouse tab has no CV
+                OnTabs(s, "bob@example.com");
+                SaveApplicant(s, "Married", "No children");
+                Assert.True(s.Until(() => s.Shown("saveBtn")));
+                s.Tap("mViewFile");
+                Assert.Equal(Str(Resource.String.NoFileToView), AndroidHost.Toasts.Last());
             }
         }
     }

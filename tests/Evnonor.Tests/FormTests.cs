@@ -138,6 +138,14 @@ namespace Evnonor.Tests
                 Assert.Equal(FormStatus.CompleteForm, LoginModelAccess.Instance.InstanceLoginData.Status);
                 Assert.Equal(string.Format(Str(Resource.String.wExHi), "Ann Lee"), s.Text("mTxtHieMsg"));
                 Assert.Equal(Str(Resource.String.wExInvalid), s.Text("mTxtWelcomeMsg"));
+
+                // the complete form's contact tab opens disabled, like the others
+                s.Restart();
+                Assert.True(s.Until(() => s.Shown("btnWelcomeContinue")));
+                s.Tap("btnWelcomeContinue");
+                s.Tap("LinearLayout4");
+                Assert.True(s.Until(() => s.Shown("Street")));
+                Assert.False(s.View("Street").Enabled);
             }
         }
     }

@@ -33,7 +33,11 @@ namespace Evnonor.Tests
                 lock (s.Server.Store)
                     Assert.Equal(PictureStatus.NotValid, account.Applicant.ImageStatus);
 
+                // the camera asks for its permission first; the grant opens the dialog again
                 s.Tap("viewImg");
+                s.Tap("btnCamera");
+                Assert.Null(AndroidHost.PendingRequest);
+                s.Grant();
                 s.Tap("btnCamera");
                 s.Photo(Jpeg(true));
                 Assert.True(s.Until(() => s.Shown("minReviewTxt")));
@@ -48,8 +52,7 @@ namespace Evnonor.Tests
             using (var s = new Session())
             {
                 var account = OnTabs(s);
-                var pdf = Path.Combine(Path.GetTempPath(), "evnonor-" + Guid.NewGuid().ToString("N") + ".pdf");
-                File.WriteAllText(pdf, "%PDF-1.4\n%%EOF\n");
+                var pdf = Pdf();
                 s.Tap("buttonUploadFileApplicant");
                 s.Pick(pdf);
                 Assert.True(s.Until(() => AndroidHost.PendingPermissions != null));

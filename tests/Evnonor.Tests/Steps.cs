@@ -49,9 +49,9 @@ namespace Evnonor.Tests
         }
 
         /// <summary>A new account logged in, on the applicant tab.</summary>
-        public static Account OnTabs(Session s)
+        public static Account OnTabs(Session s, string email = "ann@example.com")
         {
-            var account = Account(s);
+            var account = Account(s, email);
             LogIn(s, account);
             s.Tap("btnWelcomeContinue");
             Assert.True(s.Until(() => s.Shown("btnSaveApplicant") && !s.Shown("progressBarApplicantContainer")));
@@ -75,6 +75,14 @@ namespace Evnonor.Tests
             using (var stream = File.Create(path))
                 new ImageWriter().WriteJpg(data, width, height, ColorComponents.RedGreenBlue, stream, 90);
             return path;
+        }
+
+        /// <summary>A PDF file for a CV.</summary>
+        public static string Pdf()
+        {
+            var pdf = Path.Combine(Path.GetTempPath(), "evnonor-" + Guid.NewGuid().ToString("N") + ".pdf");
+            File.WriteAllText(pdf, "%PDF-1.4\n%%EOF\n");
+            return pdf;
         }
 
         /// <summary>Picks a photo from the gallery for the image view with this id.</summary>

@@ -184,6 +184,7 @@ namespace Evnonor.Droid
             LoginModelAccess.ClearLoginModel();
             WelcomeFragment.ClearCache();
             Applicant.DestroyCache();
+            SpouseInfo.DestroyCache();
 
             StartActivity(new Intent(this, typeof(startpage)));
             Finish();

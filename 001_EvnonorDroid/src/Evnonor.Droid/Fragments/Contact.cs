@@ -97,6 +97,7 @@ namespace Evnonor.Droid.Fragments
             this.mValidationMode = false;
 
             this.mStatus = this.LoginModel.Status;
+            this.mDisableMode = this.mStatus.GetIfToDisable();
             this.mAllViews = new List<View>();
         }
 

@@ -3,8 +3,11 @@ using System.IO;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
+using Android.Content.PM;
 using Android.Graphics;
 using Android.Provider;
+using Android.Support.V4.App;
+using Android.Support.V4.Content;
 using Android.Views;
 using Android.Widget;
 using DalreNia.Enums;
@@ -25,6 +28,7 @@ namespace Evnonor.Droid.Global
         static readonly string[] mSupportedMimes = { "image/jpeg", "image/jpg", "image/png" };
 
         Fragment mFragment;
+        MainApplication Global => (MainApplication)Application.Context;
 
         public MyImage(Fragment fragment, RelativeLayout imageContainer, LinearLayout imageValidContainer, LinearLayout imageErrorContainer,
                        TextView photoErrTxt, TextView photoValidTxt, ProgressBar inProgress, ImageView imageView)
@@ -143,6 +147,13 @@ namespace Evnonor.Droid.Global
             var dialog = new Dialog_SelectPicture(!hideCamera);
             dialog.mCameraSelected += (s, e) =>
             {
+                // the camera needs its permission: after the grant, MainActivity opens this dialog again
+                if (ContextCompat.CheckSelfPermission(mFragment.Activity, Android.Manifest.Permission.Camera) != Permission.Granted)
+                {
+                    Global.Activeimage = this;
+                    ActivityCompat.RequestPermissions(mFragment.Activity, new[] { Android.Manifest.Permission.Camera }, CALL_RESULT);
+                    return;
+                }
                 App._file = new Java.IO.File(System.IO.Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath,
                                                                     "photo_" + DateTime.Now.Ticks + ".jpg"));
                 Intent intent = new Intent(MediaStore.ActionImageCapture);
