@@ -8,7 +8,7 @@ namespace Evnonor.Example
     public static class Program
     {
         const string Help = "commands: show | tap <id> | type <id> <text> | select <id> <position or item> | pick <file> | "
-                          + "photo <image file> | grant | back | push <title>: <text> | quit";
+                          + "photo <image file> | grant | back | push <title>: <text> | token <text> | quit";
 
         public static void Main(string[] args)
         {
@@ -61,6 +61,7 @@ namespace Evnonor.Example
                     var parts = Rest().Split(':', 2);
                     session.Push(parts[0].Trim(), parts.Length > 1 ? parts[1].Trim() : "");
                     break;
+                case "token": session.Token(Rest()); break;
                 default: throw new ArgumentException("unknown command " + command);
             }
         }

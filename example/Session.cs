@@ -105,7 +105,7 @@ namespace Evnonor.Example
             var spinner = (Spinner)View(id);
             int position = Enumerable.Range(0, spinner.Adapter.Count)
                 .FirstOrDefault(i => string.Equals(AndroidHost.ItemText(spinner, i), item, StringComparison.OrdinalIgnoreCase), -1);
-            if (position < 0 && !int.TryParse(item, out position))
+            if (position < 0 && (!int.TryParse(item, out position) || position < 0 || position >= spinner.Adapter.Count))
                 throw new ArgumentException("no item " + item + " in " + id);
             AndroidHost.RunOnUi(() => spinner.SetSelection(position));
             Settle();
@@ -142,6 +142,8 @@ namespace Evnonor.Example
         public void Back() { AndroidHost.Back(); Settle(); }
 
         public void Push(string title, string body) { AndroidHost.PushMessage(title, body); Settle(); }
+
+        public void Token(string token) { AndroidHost.RefreshToken(token); Settle(); }
 
         /// <summary>The visible views by id name, type, text and state, then what was raised since the last call.</summary>
         public string Screen()

@@ -123,6 +123,7 @@ namespace EvnonorServer
             app.MapPost("/api/Evnonor/SaveSubscribeToken", (HttpRequest r, ScribeToken token) => Authed(r, a =>
             {
                 a.PushToken = token.Token;
+                store.MailLog?.WriteLine("push token of " + a.Unique + ": " + token.Token);
                 return true;
             }));
             app.MapPost("/api/Evnonor/LogError", (HttpRequest r, LogEntryNet entry) => Authed(r, a =>

@@ -33,7 +33,7 @@ namespace EvnonorServer
 
         static bool HasPhoto(PictureStatus s) { return s != PictureStatus.Missing && s != PictureStatus.NotValid; }
 
-        // NewUser until a tab is saved; CompleteForm once the applicant, the spouse (when the marital status has one),
+        // NewUser until a tab is saved, then Autosaved; CompleteForm once the applicant, the spouse (when the marital status has one),
         // as many children as the applicant has, and the contact are saved, each person with a valid photo.
         public FormStatus Status
         {
@@ -45,7 +45,7 @@ namespace EvnonorServer
                 bool complete = ApplicantSaved && HasPhoto(Applicant.ImageStatus) && ContactSaved
                     && (!hasSpouse || SpouseSaved && HasPhoto(Spouse.ImageStatus))
                     && Children.Count(c => SavedChildren.Contains(c.ChildID) && HasPhoto(c.ImageStatus)) >= Applicant.NumChildren;
-                return complete ? FormStatus.CompleteForm : FormStatus.IncompleteForm;
+                return complete ? FormStatus.CompleteForm : FormStatus.Autosaved;
             }
         }
 

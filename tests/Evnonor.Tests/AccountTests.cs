@@ -114,6 +114,14 @@ namespace Evnonor.Tests
                 Assert.Equal(string.Format(Str(Resource.String.Welcome), "Ann Lee"), s.Text("txtWelcomeHieMsg"));
                 Assert.Equal(Str(Resource.String.ProxyWelcomeNewForm), s.Text("txtWelcomeMsg"));
                 Assert.True(s.Shown("txtWelcomePaid"));
+                Assert.Equal("", s.Text("txtWelcomeStatus"));
+
+                // a saved tab: the form is incomplete
+                lock (s.Server.Store) account.ApplicantSaved = true;
+                s.Restart();
+                Assert.True(s.Until(() => s.Shown("btnWelcomeContinue")));
+                Assert.Equal(Str(Resource.String.FormIsIncomplete), s.Text("txtWelcomeStatus"));
+                Assert.Equal(Str(Resource.String.ToContinueYourApp), s.Text("txtWelcomeStatusExpMsg"));
 
                 lock (s.Server.Store) account.AuthKey = "changed";
                 s.Restart();

@@ -20,14 +20,19 @@ namespace Evnonor.Tests
                 Assert.False(s.View("txtLastName").Enabled);
                 Assert.False(s.Shown("LinearLayout2") || s.Shown("LinearLayout3"));
 
-                // under 21 on the last day of the year: the age error, and nothing saved
-                SaveApplicant(s, "Married", "1 child", (DateTime.Today.Year - 21).ToString());
-                Assert.Equal(Str(Resource.String.err_age_above21), s.Text("txtErrBirthDate2"));
-                lock (s.Server.Store)
-                    Assert.False(account.ApplicantSaved);
+                // under 21 on the last day of the year: the age error, and nothing saved (on 31 December the year list holds no under-21 date)
+                if (DateTime.Today.Month != 12 || DateTime.Today.Day != 31)
+                {
+                    SaveApplicant(s, "Married", "1 child", (DateTime.Today.Year - 21).ToString());
+                    Assert.Equal(Str(Resource.String.err_age_above21), s.Text("txtErrBirthDate2"));
+                    lock (s.Server.Store)
+                        Assert.False(account.ApplicantSaved);
 
-                s.Select("spinnerBirthDateYear", "1990");
-                s.Tap("btnSaveApplicant");
+                    s.Select("spinnerBirthDateYear", "1990");
+                    s.Tap("btnSaveApplicant");
+                }
+                else
+                    SaveApplicant(s, "Married", "1 child");
                 Assert.True(s.Until(() => s.Shown("saveBtn")));
                 lock (s.Server.Store)
                 {
@@ -35,9 +40,9 @@ namespace Evnonor.Tests
                     Assert.Equal(new DateTime(1990, 12, 31), account.Applicant.BirthDate);
                     Assert.Equal(2, account.Applicant.MaritalStatusID);
                     Assert.Equal(1, account.Applicant.NumChildren);
-                    Assert.Equal(FormStatus.IncompleteForm, account.Status);
+                    Assert.Equal(FormStatus.Autosaved, account.Status);
                 }
-                Assert.Equal(FormStatus.IncompleteForm, LoginModelAccess.Instance.InstanceLoginData.Status);
+                Assert.Equal(FormStatus.Autosaved, LoginModelAccess.Instance.InstanceLoginData.Status);
                 Assert.True(s.Shown("LinearLayout2") && s.Shown("LinearLayout3"));
             }
         }
