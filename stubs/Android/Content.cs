@@ -440,6 +440,8 @@ namespace Android.OS
         public void Clear() => map.Clear();
         public void PutString(string key, string value) => Put(key, value);
         public string GetString(string key) => Get<string>(key, null);
+        public void PutBoolean(string key, bool value) => Put(key, value);
+        public bool GetBoolean(string key) => Get(key, false);
     }
 
     public enum BuildVersionCodes { M = 23 }

@@ -26,6 +26,7 @@ namespace Android.App
         internal Dialog dialog;
 
         public string Tag { get; internal set; }
+        public Bundle Arguments { get; set; }
         public View View { get; private set; }
         public bool IsAdded => added && host != null;
         public Resources Resources => AndroidHost.Res.Resources;

@@ -152,8 +152,9 @@ namespace Evnonor.Tests
                 // a spouse CV, stored on this device
                 SaveApplicant(s, "Married", "No children");
                 Assert.True(s.Until(() => s.Shown("saveBtn")));
-                s.Tap("mUploadFile");
-                s.Pick(Pdf());
+                // the CV upload in progress holds a photo upload
+                Assert.Equal(Str(Resource.String.WaitForProcess), TapDuringUpload(s, "mUploadFile", Pdf(), "image_view"));
+                s.Tap("btnDialogOK");
                 Assert.True(s.Until(() => AndroidHost.PendingPermissions != null));
                 s.Grant();
 

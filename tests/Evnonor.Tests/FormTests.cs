@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using Android.App;
 using DalreNia.Enums;
 using Evnonor.Droid;
 using Evnonor.Droid.ModelEntities;
@@ -16,6 +18,8 @@ namespace Evnonor.Tests
             using (var s = new Session())
             {
                 var account = OnTabs(s);
+                // a count of children that the web API left unset is no count yet, not a higher one
+                LoginModelAccess.Instance.InstanceLoginData.NumOfChildren = null;
                 Assert.Equal("Ann", s.Text("txtFirstName"));
                 Assert.False(s.View("txtLastName").Enabled);
                 Assert.False(s.Shown("LinearLayout2") || s.Shown("LinearLayout3"));
@@ -43,6 +47,7 @@ namespace Evnonor.Tests
                     Assert.Equal(FormStatus.Autosaved, account.Status);
                 }
                 Assert.Equal(FormStatus.Autosaved, LoginModelAccess.Instance.InstanceLoginData.Status);
+                Assert.DoesNotContain(Str(Resource.String.you_decided_less_children), AndroidHost.Toasts);
                 Assert.True(s.Shown("LinearLayout2") && s.Shown("LinearLayout3"));
             }
         }
@@ -63,7 +68,9 @@ namespace Evnonor.Tests
                 Assert.True(s.Until(() => s.Shown("saveBtn") && s.Text("firstName") == "Bob"));
 
                 s.Type("birthCity", "Lyon");
-                PickPhoto(s, "image_view", Jpeg(true));
+                // the photo upload in progress holds a CV upload
+                Assert.Equal(Str(Resource.String.WaitForProcess), TapDuringUpload(s, "image_view", Jpeg(true), "mUploadFile"));
+                s.Tap("btnDialogOK");
                 Assert.True(s.Until(() => s.Shown("minReviewTxt")));
                 s.Tap("saveBtn");
                 Assert.True(s.Until(() => s.Shown("btn_save_contact")));
@@ -94,7 +101,9 @@ namespace Evnonor.Tests
                 s.Select("spinner_child_birth_date_year", "2015");
                 s.Select("spinner_child_birth_country", "Germany");
                 s.Type("txt_child_birth_city", "Bonn");
-                PickPhoto(s, "image_view_child", Jpeg(true));
+                // the photo upload in progress holds the next one
+                Assert.Equal(Str(Resource.String.ime_protekloa_nedovr_ena_seni), TapDuringUpload(s, "image_view_child", Jpeg(true), "image_view_child"));
+                s.Tap("btnDialogOK");
                 Assert.True(s.Until(() => s.Shown("in_review_txt")));
                 s.Tap("btnSave");
                 Assert.True(s.Until(() => s.Shown("btn_save_contact")));
@@ -106,6 +115,14 @@ namespace Evnonor.Tests
                     Assert.Contains(child.ChildID, account.SavedChildren);
                     Assert.Equal(PictureStatus.UnProcessed, child.ImageStatus);
                 }
+
+                // the children tab says when it cannot load them, here after the session expired
+                string key;
+                lock (s.Server.Store) { key = account.AuthKey; account.AuthKey = "expired"; }
+                s.Tap("LinearLayout3");
+                Assert.Equal(Str(Resource.String.Problem_Retrieving_Information), AndroidHost.Toasts.Last());
+                lock (s.Server.Store) account.AuthKey = key;
+                s.Tap("LinearLayout4");
 
                 s.Tap("LinearLayout3");
                 Assert.True(s.Until(() => s.Shown("child_information_delete_child")));
@@ -151,6 +168,12 @@ namespace Evnonor.Tests
                 s.Tap("LinearLayout4");
                 Assert.True(s.Until(() => s.Shown("Street")));
                 Assert.False(s.View("Street").Enabled);
+
+                // the contact tab says when it cannot load the details, here after the session expired
+                s.Tap("LinearLayout1");
+                lock (s.Server.Store) account.AuthKey = "expired";
+                s.Tap("LinearLayout4");
+                Assert.Equal(Str(Resource.String.problem_connection), AndroidHost.Toasts.Last());
             }
         }
     }

@@ -43,6 +43,9 @@ namespace Evnonor.Tests
                 Assert.True(s.Until(() => s.Shown("minReviewTxt")));
                 lock (s.Server.Store)
                     Assert.Equal(PictureStatus.UnProcessed, account.Applicant.ImageStatus);
+
+                // a photo upload in progress holds the next one
+                Assert.Equal(Str(Resource.String.need_to_wait), TapDuringUpload(s, "viewImg", Jpeg(true), "viewImg"));
             }
         }
 
@@ -53,8 +56,9 @@ namespace Evnonor.Tests
             {
                 var account = OnTabs(s);
                 var pdf = Pdf();
-                s.Tap("buttonUploadFileApplicant");
-                s.Pick(pdf);
+                // a CV upload in progress holds a photo upload
+                Assert.Equal(Str(Resource.String.need_to_wait), TapDuringUpload(s, "buttonUploadFileApplicant", pdf, "viewImg"));
+                s.Tap("btnDialogOK");
                 Assert.True(s.Until(() => AndroidHost.PendingPermissions != null));
                 lock (s.Server.Store)
                 {

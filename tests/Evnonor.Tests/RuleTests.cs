@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using DalreNia.Enums;
+using DalreNia.ModelEntities;
 using Droid.Extensions;
 using Evnonor.Droid;
 using Evnonor.Droid.Global;
@@ -76,6 +79,19 @@ namespace Evnonor.Tests
         }
 
         [Fact]
+        public void ProxyAnswersNullWithNoLoginOrNoChildToDelete()
+        {
+            using (var s = new Session())
+            {
+                T Answer<T>(Task<T> task) { Assert.True(s.Until(() => task.IsCompleted, 5000)); return task.Result; }
+                Assert.Null(Answer(Proxy.SaveChildren(new List<ChildInformation>())));
+                Assert.Null(Answer(Proxy.InsertImage(TypeOfID.ApplicantUnique, 1, new byte[1], "photo.jpg", new[] { 1, 1 }, true)));
+                LogIn(s, Account(s));
+                Assert.Null(Answer(Proxy.DeleteChildInformation(null)));
+            }
+        }
+
+        [Fact]
         public void ExtensionsReadSpinnerItemsAgesDatesStatusesAndColours()
         {
             using (new Session())
@@ -97,6 +113,7 @@ namespace Evnonor.Tests
                 Assert.Equal(new DateTime(2000, 2, 29), form.GetBirthDate(29, 2, 2000));
                 Assert.Null(form.GetBirthDate(29, 2, 2001));
                 Assert.Null(form.GetBirthDate(0, 2, 2000));
+                Assert.Equal("5", "unique=5".ToNameValueCollection()["unique"]);
 
                 Assert.False(FormStatus.IncompleteForm.GetIfToDisable());
                 Assert.False(FormStatus.Pending.GetIfToDisable());

@@ -93,6 +93,25 @@ namespace Evnonor.Tests
             s.Pick(file);
         }
 
+        /// <summary>Starts a photo or CV upload with this file while the server holds its answers, taps the view again,
+        /// then lets the upload end: the text of the dialog that the second tap opened, or null.</summary>
+        public static string TapDuringUpload(Session s, string start, string file, string again)
+        {
+            s.Tap(start);
+            if (s.Shown("btnGallery"))
+                s.Tap("btnGallery");
+            lock (s.Server.Store)
+            {
+                AndroidHost.DeliverPick(file, file.EndsWith(".pdf") ? "application/pdf" : "image/jpeg");
+                AndroidHost.Pump(TimeSpan.FromSeconds(1));
+                var view = s.View(again);
+                AndroidHost.RunOnUi(() => view.PerformTouch());
+                AndroidHost.Pump(TimeSpan.FromMilliseconds(200));
+            }
+            s.Settle();
+            return s.Shown("txtDialogContent") ? s.Text("txtDialogContent") : null;
+        }
+
         /// <summary>On the applicant tab: a colour photo and the form of an applicant born on 31 December, saved.</summary>
         public static void SaveApplicant(Session s, string maritalStatus, string children, string birthYear = "1990")
         {

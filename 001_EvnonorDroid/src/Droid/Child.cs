@@ -179,7 +179,7 @@ namespace Evnonor.Droid.Fragments
             }
         }
 
-        async void MWorker_DoWork(object sender, DoWorkEventArgs e)
+        void MWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             if (mLockUI)
             {
@@ -196,7 +196,8 @@ namespace Evnonor.Droid.Fragments
             {
                 var imageView = activeImage.ImageView;                
                 activeImage.Thumbnail = activeImage.DecodeBitmapFromStream(activeImage.ContentUri, MainApplication.PHOTO_MAX_SIZE, MainApplication.PHOTO_MAX_SIZE, activeImage.FilePath);             
-                int itemID = mAdapter.mChildDataList[mActiveChild].ChildID;
+                ChildInformation activeChild = mAdapter.mChildDataList[mActiveChild];
+                int itemID = activeChild.ChildID;
                 string fileName = null;
                 if(activeImage.FilePath != null)
                 {
@@ -204,14 +205,14 @@ namespace Evnonor.Droid.Fragments
                 }
                 
 
-                ResultImageUpload result = await activeImage.SaveSmallPhoto(TypeOfID.ChildID, itemID, fileName);
+                ResultImageUpload result = activeImage.SaveSmallPhoto(TypeOfID.ChildID, itemID, fileName).GetAwaiter().GetResult();
                 if (!IsAdded)
                 {
                     return;
                 }               
                 if (result != null && result.ID > 0)
                 {
-                    mAdapter.mChildDataList[mActiveChild].ChildID = result.ID;
+                    activeChild.ChildID = result.ID;
                 }
                 else
                 {
@@ -418,6 +419,13 @@ namespace Evnonor.Droid.Fragments
                                     return;
                                 }));
                             }
+                        }
+                        else
+                        {
+                            Activity.RunOnUiThread((() =>
+                            {
+                                Toast.MakeText(Activity, GetString(Resource.String.Problem_Retrieving_Information), ToastLength.Long).Show();
+                            }));
                         }
                     });
                 }

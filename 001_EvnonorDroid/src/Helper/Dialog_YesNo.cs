@@ -40,7 +40,7 @@ namespace Evnonor.Droid
 
         void MbtnDialogYes_Click(object sender, System.EventArgs e)
         {
-            OnYesClick(OnYesClick, null);
+            OnYesClick?.Invoke(this, null);
             this.Dismiss();
         }
         public override void OnActivityCreated(Bundle savedInstanceState)

@@ -465,6 +465,13 @@ namespace Evnonor.Droid.Fragments
                                 });
                             }
                         }
+                        else
+                        {
+                            this.Activity.RunOnUiThread(() =>
+                            {
+                                Toast.MakeText(this.Activity, this.GetString(Resource.String.problem_connection), ToastLength.Long).Show();
+                            });
+                        }
                     });
                 }
                 catch (System.Exception ex)

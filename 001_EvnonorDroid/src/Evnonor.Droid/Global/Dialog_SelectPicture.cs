@@ -14,9 +14,14 @@ namespace Evnonor.Droid
 
         bool mShowCamera;
 
+        public Dialog_SelectPicture()
+        {
+        }
+
         public Dialog_SelectPicture(bool showCamera)
         {
-            mShowCamera = showCamera;
+            Arguments = new Bundle();
+            Arguments.PutBoolean("showCamera", showCamera);
         }
 
         public event EventHandler mCameraSelected;
@@ -25,6 +30,7 @@ namespace Evnonor.Droid
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            mShowCamera = Arguments.GetBoolean("showCamera");
             var view = inflater.Inflate(DalreNia.Resource.Layout.Layout_SelectPhoto, container, false);
 
             mTxtSelectPhotoTitle = view.FindViewById<TextView>(DalreNia.Resource.Id.txtSelectPhotoTitle);
@@ -52,7 +58,7 @@ namespace Evnonor.Droid
 
         private void MGalleryButton_Click(object sender, EventArgs e)
         {
-            mGallerySelected(this, null);
+            mGallerySelected?.Invoke(this, null);
             this.Dismiss();
         }
         public void hideCameraButton()
@@ -61,7 +67,7 @@ namespace Evnonor.Droid
         }
         private void MBtnDialogEmail_Click(object sender, EventArgs e)
         {
-            mCameraSelected(this, null);
+            mCameraSelected?.Invoke(this, null);
             this.Dismiss();
         }
 

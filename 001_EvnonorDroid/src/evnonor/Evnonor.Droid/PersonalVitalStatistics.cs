@@ -218,7 +218,7 @@ namespace Evnonor.Droid
         }
 
 
-        private async void MWorker2_DoWork(object sender, DoWorkEventArgs e)
+        private void MWorker2_DoWork(object sender, DoWorkEventArgs e)
         {
             if (mLockUI)
                 return;
@@ -230,7 +230,7 @@ namespace Evnonor.Droid
                 if (MainApplication.CACHE_MODE_CV)
                     mStaleCacheFile = true;
 
-                var result = await mFile.SendFile("s");
+                var result = mFile.SendFile("s").GetAwaiter().GetResult();
                 if (IsAdded == false)
                     return;
                 Activity.RunOnUiThread(() =>
@@ -329,7 +329,7 @@ namespace Evnonor.Droid
         }
 
 
-        private async void MWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void MWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             if (mLockUI)
                 return;
@@ -346,7 +346,7 @@ namespace Evnonor.Droid
                 mImage.Thumbnail = mImage.DecodeBitmapFromStream(mImage.ContentUri, MainApplication.PHOTO_MAX_SIZE, MainApplication.PHOTO_MAX_SIZE, mImage.FilePath);
 
                 //Save image
-                var resultUpload = await mImage.SaveSmallPhoto(TypeOfID.SpouseUnique, mLoginModel.UniqueNum, fileName);
+                var resultUpload = mImage.SaveSmallPhoto(TypeOfID.SpouseUnique, mLoginModel.UniqueNum, fileName).GetAwaiter().GetResult();
 
                 mImage.DisposeSideResources();
 

@@ -84,7 +84,7 @@ namespace Evnonor.Droid.Global
             {
                 tcs.SetResult(null);
             }
-            if (childDataList.Count > 0)
+            else if (childDataList.Count > 0)
             {
                 try
                 {
@@ -398,11 +398,11 @@ namespace Evnonor.Droid.Global
         public static async Task<ResultChildUpdate> DeleteChildInformation(ChildInformation childInformation)
         {
             var tcs = new TaskCompletionSource<ResultChildUpdate>();
-            if (LoginModel.AuthKey == null || childInformation == null && childInformation.ChildID == 0)
+            if (LoginModel.AuthKey == null || childInformation == null || childInformation.ChildID == 0)
             {
                 tcs.SetResult(null);
             }
-            if (LoginModel.AuthKey != null)
+            else
             {
                 try
                 {
@@ -564,6 +564,10 @@ namespace Evnonor.Droid.Global
         {
             var tcs = new TaskCompletionSource<ResultImageUpload>();
             LoginEvnonorModel loginModel = LoginModelAccess.Instance.InstanceLoginData;
+            if (loginModel.AuthKey == null)
+            {
+                tcs.SetResult(null);
+            }
             if (loginModel.AuthKey != null)
             {
                 try

@@ -522,7 +522,7 @@ namespace Evnonor.Droid
         /// background worker to upload the applicant CV file to server.
         /// displays ok/error label in the end
         /// </summary>
-        private async void MWorker2_DoWork(object sender, DoWorkEventArgs e)
+        private void MWorker2_DoWork(object sender, DoWorkEventArgs e)
         {
             if (mLockUI)
             {
@@ -542,7 +542,7 @@ namespace Evnonor.Droid
                     mStaleCacheFile = true;
                 }
 
-                var result = await mFile.SendFile("a");
+                var result = mFile.SendFile("a").GetAwaiter().GetResult();
                 if (!IsAdded)
                 {
                     return;
@@ -627,7 +627,7 @@ namespace Evnonor.Droid
         /// also handles the exif rotations that cameras make.
         /// also upload the photo to server. displays ok/error label in the end
         /// </summary>
-        private async void MWorker_DoWork(object sender, DoWorkEventArgs e)
+        private void MWorker_DoWork(object sender, DoWorkEventArgs e)
         {
             if (mLockUI)
             {
@@ -656,7 +656,7 @@ namespace Evnonor.Droid
                 //on server, just update it's true/false thumbnail status (the thumbnail can be changed
 
                 //since the last save, which means the image need to be updated)
-                await mImage.SaveSmallPhoto(TypeOfID.ApplicantUnique, LoginModel.UniqueNum, photoname);
+                mImage.SaveSmallPhoto(TypeOfID.ApplicantUnique, LoginModel.UniqueNum, photoname).GetAwaiter().GetResult();
                 //display ok/fail and success mark/ error in the end (after upload finished)
                 mImage.DisposeSideResources();
             }
@@ -1204,7 +1204,7 @@ namespace Evnonor.Droid
                         }
                         if (LoginModel.NumOfChildren != appInfo.NumChildren)
                         {
-                            if (LoginModel.NumOfChildren < appInfo.NumChildren)
+                            if (LoginModel.NumOfChildren == null || LoginModel.NumOfChildren < appInfo.NumChildren)
                             {
                                 updateChildren = true;
                             }

@@ -222,8 +222,16 @@ namespace Evnonor.Droid.Fragments
             }
             img.ImageView = view.mImageView;
             view.mImageView.Tag = position;
-            mImages.Insert(position, img);
-            mChildrenViews.Insert(position, view);
+            if (position < mImages.Count)
+            {
+                mImages[position] = img;
+                mChildrenViews[position] = view;
+            }
+            else
+            {
+                mImages.Insert(position, img);
+                mChildrenViews.Insert(position, view);
+            }
             info.Unique = mLoginModel.UniqueNum.ToString();
             if (info.ChildID > 0)
             {
@@ -560,6 +568,10 @@ namespace Evnonor.Droid.Fragments
                     LoginModelAccess.SaveLoginModel();
                 }
                 return resultSpouseUpdate;
+            }
+            if (childInformation != null && childInformation.ChildID == 0)
+            {
+                return new ResultChildUpdate { UpdateSuccess = true, Status = LoginModel.Status };
             }
             return null;
         }

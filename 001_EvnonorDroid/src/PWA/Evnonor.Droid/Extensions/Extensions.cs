@@ -791,7 +791,7 @@ namespace Droid.Extensions
                 Android.Net.ConnectivityManager cm = (Android.Net.ConnectivityManager)context.GetSystemService(Context.ConnectivityService);
                 Android.Net.NetworkInfo activeNetwork = cm.ActiveNetworkInfo;
                 if (activeNetwork == null)
-                    return true;
+                    return false;
                 return activeNetwork != null && activeNetwork.IsConnected;
             }
             else
@@ -1073,7 +1073,7 @@ namespace Droid.Extensions
         public static NameValueCollection ToNameValueCollection(this string stringToConvert)
         {
             var nameValueCollection = new NameValueCollection();
-            if (!string.IsNullOrEmpty(stringToConvert) && stringToConvert.Contains('&'))
+            if (!string.IsNullOrEmpty(stringToConvert))
             {
                 string[] pairs = stringToConvert.Split('&');
                 foreach (string pair in pairs)
