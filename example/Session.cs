@@ -123,9 +123,15 @@ namespace Evnonor.Example
         {
             if (!File.Exists(path))
                 throw new ArgumentException("no file " + path);
-            Mimes.TryGetValue(Path.GetExtension(path).ToLowerInvariant(), out string mime);
-            AndroidHost.DeliverPick(path, mime ?? "application/octet-stream");
+            AndroidHost.DeliverPick(path, MimeOf(path));
             Settle();
+        }
+
+        /// <summary>The type that a file picker gives for this file, by its extension.</summary>
+        public static string MimeOf(string path)
+        {
+            Mimes.TryGetValue(Path.GetExtension(path).ToLowerInvariant(), out string mime);
+            return mime ?? "application/octet-stream";
         }
 
         /// <summary>Answers the pending camera capture with an image file.</summary>

@@ -102,7 +102,7 @@ namespace Evnonor.Tests
                 s.Tap("btnGallery");
             lock (s.Server.Store)
             {
-                AndroidHost.DeliverPick(file, file.EndsWith(".pdf") ? "application/pdf" : "image/jpeg");
+                AndroidHost.DeliverPick(file, Session.MimeOf(file));
                 AndroidHost.Pump(TimeSpan.FromSeconds(1));
                 var view = s.View(again);
                 AndroidHost.RunOnUi(() => view.PerformTouch());

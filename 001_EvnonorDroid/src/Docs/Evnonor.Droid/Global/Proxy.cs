@@ -568,7 +568,7 @@ namespace Evnonor.Droid.Global
             {
                 tcs.SetResult(null);
             }
-            if (loginModel.AuthKey != null)
+            else
             {
                 try
                 {
