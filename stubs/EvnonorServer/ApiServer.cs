@@ -80,8 +80,12 @@ namespace EvnonorServer
                 var form = await request.ReadFormAsync();
                 return Locked(() => store.Register(form.ToDictionary(f => f.Key, f => f.Value.ToString())));
             });
-            app.MapGet("/api/Account/GetValidEvnonorUser", (string unique, string password) => Locked(() => Login(
-                store.Accounts.FirstOrDefault(a => a.Unique.ToString() == unique?.Trim() && a.Password == password))));
+            app.MapPost("/api/Account/GetValidEvnonorUser", async (HttpRequest request) =>
+            {
+                var form = await request.ReadFormAsync();
+                return Locked(() => Login(store.Accounts.FirstOrDefault(a => a.Unique.ToString() == form["unique"].ToString().Trim()
+                                                                             && a.Password == form["password"])));
+            });
             app.MapGet("/api/Account/GetValidEvnonorUser2", (string firstname, string lastname, string email) => Locked(() => Login(
                 store.Accounts.FirstOrDefault(a => string.Equals(a.Email, email?.Trim(), StringComparison.OrdinalIgnoreCase)
                     && string.Equals(a.Applicant.FirstName, firstname?.Trim(), StringComparison.OrdinalIgnoreCase)

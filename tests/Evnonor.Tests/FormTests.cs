@@ -165,9 +165,12 @@ namespace Evnonor.Tests
                 s.Restart();
                 Assert.True(s.Until(() => s.Shown("btnWelcomeContinue")));
                 s.Tap("btnWelcomeContinue");
+                lock (s.Server.Store) account.Paid = true;
                 s.Tap("LinearLayout4");
                 Assert.True(s.Until(() => s.Shown("Street")));
                 Assert.False(s.View("Street").Enabled);
+                // opening the tab refreshes the login from the web API
+                Assert.True(s.Until(() => LoginModelAccess.Instance.InstanceLoginData.Paid));
 
                 // the contact tab says when it cannot load the details, here after the session expired
                 s.Tap("LinearLayout1");

@@ -443,8 +443,8 @@ namespace Evnonor.Droid.Global
             try
             {
                 var client = new RestClient(MainApplication.PATH_API+"/Account/GetValidEvnonorUser");
-                var request = new RestRequest(Method.GET);
-                request.AddHeader("Content-Type", "application/json");
+                var request = new RestRequest(Method.POST);
+                request.AddHeader("Content-Type", "application/x-www-form-urlencoded");
                 request.AddHeader("Accept", "application/json");
                 request.AddParameter("unique", unique);
                 request.AddParameter("password", password);

@@ -86,7 +86,7 @@ namespace Evnonor.Droid.ModelEntities
             try
             {
                 var client = new RestClient(MainApplication.PATH_API + "/Account/GetValidEvnonorUser");
-                var request = new RestRequest(Method.GET);
+                var request = new RestRequest(Method.POST);
                 request.AddParameter("unique", LoginModelAccess.mLoginModelAccess.mInstanceLoginData.UniqueNum);
                 request.AddParameter("password", LoginModelAccess.mLoginModelAccess.mInstanceLoginData.Password);
                 var asyncHandle = client.ExecuteAsync<LoginEvnonorModel>(request, (response) =>
