@@ -86,10 +86,14 @@ namespace EvnonorServer
                 return Locked(() => Login(store.Accounts.FirstOrDefault(a => a.Unique.ToString() == form["unique"].ToString().Trim()
                                                                              && a.Password == form["password"])));
             });
-            app.MapGet("/api/Account/GetValidEvnonorUser2", (string firstname, string lastname, string email) => Locked(() => Login(
-                store.Accounts.FirstOrDefault(a => string.Equals(a.Email, email?.Trim(), StringComparison.OrdinalIgnoreCase)
-                    && string.Equals(a.Applicant.FirstName, firstname?.Trim(), StringComparison.OrdinalIgnoreCase)
-                    && string.Equals(a.Applicant.LastName, lastname?.Trim(), StringComparison.OrdinalIgnoreCase)))));
+            app.MapPost("/api/Account/GetValidEvnonorUser2", async (HttpRequest request) =>
+            {
+                var form = await request.ReadFormAsync();
+                return Locked(() => Login(store.Accounts.FirstOrDefault(a =>
+                    string.Equals(a.Email, form["email"].ToString().Trim(), StringComparison.OrdinalIgnoreCase)
+                    && string.Equals(a.Applicant.FirstName, form["firstname"].ToString().Trim(), StringComparison.OrdinalIgnoreCase)
+                    && string.Equals(a.Applicant.LastName, form["lastname"].ToString().Trim(), StringComparison.OrdinalIgnoreCase))));
+            });
             app.MapPost("/api/Evnonor/SendMail", (string email) => Locked(() => store.SendMail(email)));
             app.MapGet("/api/Evnonor/GetVersionCode", () => Locked(Version));
             app.MapPost("/api/Evnonor/LogErrorAnonymous", (LogEntryNet entry) => Locked(() =>

@@ -483,7 +483,7 @@ namespace Evnonor.Droid.Global
             try
             {
                 var client = new RestClient(MainApplication.PATH_API+"/Account/GetValidEvnonorUser2");
-                var request = new RestRequest(Method.GET);
+                var request = new RestRequest(Method.POST);
                 request.AddParameter("firstname", firstname);
                 request.AddParameter("lastname", lastname);
                 request.AddParameter("email", email);
