@@ -32,7 +32,7 @@ namespace Evnonor.Tests
                 s.Tap("register_btn");
                 Assert.Equal("This e-mail address is already registered", AndroidHost.Toasts.Last());
 
-                s.Type("edtEmail", "bob@example.com");
+                s.Type("edtEmail", "bob+visa@example.com");
                 s.Select("spinnerBirthCounty", "Canada");
                 s.Tap("register_btn");
                 Assert.Equal(Str(Resource.String.Account_Locked_Title), s.Text("txtDialogTitle"));
@@ -47,11 +47,11 @@ namespace Evnonor.Tests
                 Assert.Contains(Str(Resource.String.Successfully_Registration), AndroidHost.Toasts);
                 lock (store)
                 {
-                    var bob = store.FindByEmail("bob@example.com");
+                    var bob = store.FindByEmail("bob+visa@example.com");
                     Assert.Equal(80, bob.Applicant.BirthCountryID);
                     Assert.Equal("5551234", bob.Contact.Telephone);
                     var mail = Assert.Single(store.Outbox);
-                    Assert.Equal("bob@example.com", mail.To);
+                    Assert.Equal("bob+visa@example.com", mail.To);
                     Assert.Contains(bob.Password, mail.Body);
                 }
             }

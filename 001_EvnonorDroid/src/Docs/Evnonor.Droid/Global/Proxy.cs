@@ -705,7 +705,7 @@ namespace Evnonor.Droid.Global
             var tcs = new TaskCompletionSource<int>();
             try
             {
-                String URL = MainApplication.PATH_API + "/Evnonor/SendMail?email="+email+"&lang=EN";
+                String URL = MainApplication.PATH_API + "/Evnonor/SendMail?email="+Uri.EscapeDataString(email)+"&lang=EN";
                 var client = new RestClient(URL);
                 var request = new RestRequest(Method.POST);
                 request.AddHeader("Content-Type", "application/json");
