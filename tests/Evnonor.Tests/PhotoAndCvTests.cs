@@ -19,7 +19,10 @@ namespace Evnonor.Tests
             using (var s = new Session())
             {
                 var account = OnTabs(s);
-                PickPhoto(s, "viewImg", Jpeg(true));
+                // a file name with # in it reaches the server whole
+                var photo = Jpeg(true);
+                File.Move(photo, photo = photo.Replace(".jpg", " #1.jpg"));
+                PickPhoto(s, "viewImg", photo);
                 Assert.True(s.Until(() => s.Shown("minReviewTxt")));
                 Assert.Equal(Str(Resource.String.photoStatusInReview), s.Text("minReviewTxt"));
                 lock (s.Server.Store)

@@ -572,7 +572,7 @@ namespace Evnonor.Droid.Global
             {
                 try
                 {
-                    String URL = MainApplication.PATH_API + "/Evnonor/UpdateImage?fileName="+fileName+"&idType="+ idType+
+                    String URL = MainApplication.PATH_API + "/Evnonor/UpdateImage?fileName="+Uri.EscapeDataString(fileName)+"&idType="+ idType+
                                                                                 "&imageWidth="+ dims[0]+"&imageHeight="+dims[1]+
                                                                                 "&iscolored="+Iscolored.ToString()+"&id="+id;
                     var client = new RestClient(URL);
