@@ -351,7 +351,7 @@ namespace Evnonor.Droid
                         if (LoginModel.NumOfChildren != null && MSpinnerChildrens.Adapter!= null)
                         {
                             MSpinnerChildrens.InitSpinnerFilterLess(mTxtErrspinnerChildrens
-                                    , 2131558404, mDisableMode, this, true, LoginModel.NumOfChildren.Value);
+                                    , Resource.Array.children, mDisableMode, this, true, LoginModel.NumOfChildren.Value);
 
                             MSpinnerChildrens.InitSpinnerValue(LoginModel.NumOfChildren.Value);
                         }
@@ -889,38 +889,38 @@ namespace Evnonor.Droid
         {
             base.OnActivityCreated(savedInstanceState);
             //init spinners that are not synchronized
-            mSpinnerGender.InitSpinner(mTxtErrGender, 2131558401
+            mSpinnerGender.InitSpinner(mTxtErrGender, Resource.Array.genders
                 , mDisableMode, this);
-            mSpinnerBirthCountry.InitSpinner(mTxtErrBirthCountry, 2131558410
+            mSpinnerBirthCountry.InitSpinner(mTxtErrBirthCountry, Resource.Array.countries
                 , mDisableMode, this);
 
             //init synchronized spinners
-            mBirthDateDay.InitSpinnerGroup(mTxtErrBirthDate, 2131558402
+            mBirthDateDay.InitSpinnerGroup(mTxtErrBirthDate, Resource.Array.days
                 , mListSpinnerGroup1, mDisableMode, this);
-            mBirthDateMonth.InitSpinnerGroup(mTxtErrBirthDate, 2131558405
+            mBirthDateMonth.InitSpinnerGroup(mTxtErrBirthDate, Resource.Array.months
                 , mListSpinnerGroup2, mDisableMode, this);
-            mBirthDateYear.InitSpinnerFromAge(mTxtErrBirthDate, 2131558400
+            mBirthDateYear.InitSpinnerFromAge(mTxtErrBirthDate, Resource.Array.years
                 , 21, this, mDisableMode, mListSpinnerGroup3);
 
-            mSpinnerNativityCountry.InitSpinner(mTxtErNativityCountry, 2131558410
+            mSpinnerNativityCountry.InitSpinner(mTxtErNativityCountry, Resource.Array.countries
                 , mDisableMode, this, true, Resource.String.default_nationality);
 
-            mSpinnerMaritalStatus.InitSpinner(mTxtErrMaritalStatus, 2131558403
+            mSpinnerMaritalStatus.InitSpinner(mTxtErrMaritalStatus, Resource.Array.maritalStatuses
                 , mDisableMode, this);
 
-            mSpinnerResidenceCountry.InitSpinner(mTxtErrResidenceCountry, 2131558410
+            mSpinnerResidenceCountry.InitSpinner(mTxtErrResidenceCountry, Resource.Array.countries
                 , mDisableMode, this, true, Resource.String.default_residence_country);
 
-            mSpinnerEducationLevel.InitSpinner(mTxtErrEducationLevel, 2131558406
+            mSpinnerEducationLevel.InitSpinner(mTxtErrEducationLevel, Resource.Array.educationLevels
                 , mDisableMode, this);
 
-            mSpinnerProfession.InitSpinner(mTxtErrProfession, 2131558407
+            mSpinnerProfession.InitSpinner(mTxtErrProfession, Resource.Array.professions
                         , mDisableMode, this, false);
 
-            mSpinnerYearsExperience.InitSpinner(mTxtErrYearsExperience, 2131558408
+            mSpinnerYearsExperience.InitSpinner(mTxtErrYearsExperience, Resource.Array.experienceYears
                 , mDisableMode, this, false);
 
-            mSpinnerEnglishlevel.InitSpinner(mTxtErrEnglishlevel, 2131558409
+            mSpinnerEnglishlevel.InitSpinner(mTxtErrEnglishlevel, Resource.Array.englishLevels
                 , mDisableMode, this, false);
 
             //sync from the birth country spinner to the nativity country spinner
@@ -1384,7 +1384,7 @@ namespace Evnonor.Droid
             try
             {
                 MSpinnerChildrens.InitSpinnerFilterLess(mTxtErrspinnerChildrens
-                , 2131558404, mDisableMode, this, true, info.NumChildren);
+                , Resource.Array.children, mDisableMode, this, true, info.NumChildren);
                 mFirstName.InitEditText(mTxtErrFirstName, false, true, info.FirstName);
                 mLastName.InitEditText(mTxtErrLastName, false, true, info.LastName);
                 mBirthCity.InitEditText(mTxtErrBirthCity, true, mDisableMode, info.BirthCity);

@@ -166,7 +166,7 @@ namespace Evnonor.Droid.Fragments
             birthDateDayYear.Add(view.mBirthDateMonth);
             InitSpinnerGroup(view.mBirthDateDay, view.mTxtErrBirthDate, Resource.Array.days, birthDateMonthYear, mFragment, mDisableMode);
             InitSpinnerGroup(view.mBirthDateMonth, view.mTxtErrBirthDate, Resource.Array.months, birthDateDayMonth, mFragment, mDisableMode);
-            InitSpinnerGroupYear(view.mBirthDateYear, view.mTxtErrBirthDate, 2131165296, birthDateDayYear);
+            InitSpinnerGroupYear(view.mBirthDateYear, view.mTxtErrBirthDate, Resource.String.Year, birthDateDayYear);
             InitSpinner(view.mSpinnerBirthCountry, view.mTxtErrBirthCountry, Resource.Array.countries, mFragment, mDisableMode);
             InitEditText(view.mBirthCity, view.mTxtErrBirthCity, true, mDisableMode);
             view.mImageView.SetImageResource(Resource.Drawable.photo_add);
