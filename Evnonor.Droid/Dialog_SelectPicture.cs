@@ -43,7 +43,7 @@ namespace Evnonor.Droid
             }
             mGalleryButton = view.FindViewById<Button>(DalreNia.Resource.Id.btnGallery);
             mGalleryButton.Typeface = FontsAccess.MainFont;
-            mCameraButton.Click += MBtnDialogEmail_Click;
+            mCameraButton.Click += MCameraButton_Click;
             mGalleryButton.Click += MGalleryButton_Click;
 
             TextView txtOr = view.FindViewById<TextView>(DalreNia.Resource.Id.txtOr);
@@ -65,7 +65,7 @@ namespace Evnonor.Droid
         {
             mCameraButton.Visibility = ViewStates.Invisible;
         }
-        private void MBtnDialogEmail_Click(object sender, EventArgs e)
+        private void MCameraButton_Click(object sender, EventArgs e)
         {
             mCameraSelected?.Invoke(this, null);
             this.Dismiss();

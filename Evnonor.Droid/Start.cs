@@ -15,7 +15,7 @@ namespace Evnonor.Droid
     {
         public MainActivity mMainActivity;
 
-        StartPageCode mCcode;
+        StartPageCode mCode;
 
         Button mRegisterButton;
         Button mLoginButton;
@@ -26,7 +26,7 @@ namespace Evnonor.Droid
 
         public Start(StartPageCode code)
         {
-            mCcode = code;
+            mCode = code;
         }
 
         LoginEvnonorModel LoginModel
@@ -79,7 +79,7 @@ namespace Evnonor.Droid
                 StartMain(false);
             };
 
-            switch (mCcode)
+            switch (mCode)
             {
                 case StartPageCode.CheckVersion:
                     mprogressBarStartpage.Visibility = ViewStates.Visible;
@@ -119,9 +119,9 @@ namespace Evnonor.Droid
         public override async void OnResume()
         {
             base.OnResume();
-            if (mCcode == StartPageCode.CheckVersion)
+            if (mCode == StartPageCode.CheckVersion)
             {
-                mCcode = StartPageCode.Void;
+                mCode = StartPageCode.Void;
                 var currVer = Global.GetAppVersionCode();
                 VersionUpdate vu = null;
                 //PROXY

@@ -20,7 +20,7 @@ namespace Evnonor.Droid
     public class startpage : Activity
     {
         public MainActivity mMainActivity;
-        StartPageCode mCcode;
+        StartPageCode mCode;
         Button mRegisterButton;
         Button mLoginButton;
         Button mTryAgainButton;
@@ -69,8 +69,8 @@ namespace Evnonor.Droid
                 StartMain(false);
             };
 
-            mCcode = (StartPageCode)this.Intent.GetIntExtra("code", 0);
-            switch (mCcode)
+            mCode = (StartPageCode)this.Intent.GetIntExtra("code", 0);
+            switch (mCode)
             {
                 case StartPageCode.CheckVersion:
                     mprogressBarStartpage.Visibility = ViewStates.Visible;
@@ -131,9 +131,9 @@ namespace Evnonor.Droid
         protected override async void OnResume()
         {
             base.OnResume();
-            if (mCcode == StartPageCode.CheckVersion)
+            if (mCode == StartPageCode.CheckVersion)
             {
-                mCcode = StartPageCode.Void;
+                mCode = StartPageCode.Void;
                 int currVer = Global.GetAppVersionCode();
                 VersionUpdate version = null;
                 version =  await Proxy.GetLatestVersion();

@@ -623,8 +623,8 @@ namespace Droid.Extensions
 
         public static long GetAvailableSpaceInMegaBytes(this Activity context)
         {
-            long GIGA = 1024;
-            long MEGA = GIGA * GIGA;
+            long KILO = 1024;
+            long MEGA = KILO * KILO;
             long availableSpace = -1L;
             StatFs stat = new StatFs(Android.OS.Environment.ExternalStorageDirectory.Path);
             availableSpace = stat.AvailableBytes;

@@ -557,8 +557,8 @@ namespace Evnonor.Droid.Fragments
         {
             if (childInformation != null && childInformation.ChildID > 0 && !String.IsNullOrEmpty(mLoginModel.AuthKey))
             {
-                var resultSpouseUpdate = await Proxy.DeleteChildInformation(childInformation);
-                if (!resultSpouseUpdate.UpdateSuccess)
+                var resultChildUpdate = await Proxy.DeleteChildInformation(childInformation);
+                if (!resultChildUpdate.UpdateSuccess)
                 {
                     Toast.MakeText(mFragment.Activity, mFragment.GetString(Resource.String.add_child_delete_child_error), ToastLength.Long).Show();
                 }
@@ -567,7 +567,7 @@ namespace Evnonor.Droid.Fragments
                     LoginModelAccess.Instance.InstanceLoginData.NumOfChildren--;
                     LoginModelAccess.SaveLoginModel();
                 }
-                return resultSpouseUpdate;
+                return resultChildUpdate;
             }
             if (childInformation != null && childInformation.ChildID == 0)
             {

@@ -531,9 +531,9 @@ namespace Evnonor.Droid.Global
                 request.AddHeader("Authorization", "Basic " + LoginModel.AuthKey);
                 request.AddHeader("Content-Type", "application/json");
 
-                string Test = "\"" + Convert.ToBase64String(fileData) + "\"";
+                string body = "\"" + Convert.ToBase64String(fileData) + "\"";
 
-                request.AddParameter("application/json", Test, ParameterType.RequestBody);
+                request.AddParameter("application/json", body, ParameterType.RequestBody);
 
                 client.ExecuteAsync<bool>(request, response =>
                 {
@@ -580,9 +580,9 @@ namespace Evnonor.Droid.Global
                     request.AddHeader("Authorization", "Basic " + loginModel.AuthKey);
                     request.AddHeader("Content-Type", "application/json");
 
-                    string Test = "\"" + Convert.ToBase64String(picData) + "\"";
+                    string body = "\"" + Convert.ToBase64String(picData) + "\"";
 
-                    request.AddParameter("application/json", Test, ParameterType.RequestBody);
+                    request.AddParameter("application/json", body, ParameterType.RequestBody);
 
                     client.ExecuteAsync<ResultImageUpload>(request, response =>
                     {
