@@ -574,7 +574,7 @@ namespace Evnonor.Droid
                         }
                         else if (result != null && !String.IsNullOrEmpty(result.Message))
                         {
-                            Toast.MakeText(Activity, result.Message.ToString(), ToastLength.Long).Show();
+                            Toast.MakeText(Activity, result.Message, ToastLength.Long).Show();
                             mFile.DisposeSideResources();
                         }
                         else

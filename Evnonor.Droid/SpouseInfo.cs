@@ -132,22 +132,22 @@ namespace Evnonor.Droid
                             return;
                         }
                     }
-                    else if (requestCode != 0)
+                    else if (requestCode != MyImage.CALL_RESULT)
                     {
                         Toast.MakeText(Activity, GetString(Resource.String.UnsupportedLocation), ToastLength.Long).Show();
                         return;
                     }
 
                     //From gallery
-                    if (requestCode == 1)
+                    if (requestCode == MyImage.FILE_RESULT)
                     {
                         uri = data.Data;
                         path = global::Droid.Extensions.Extensions.GetPathToImageV2(Activity, data.Data);
                     }
                     //From camera
-                    else if (requestCode == 0)
+                    else if (requestCode == MyImage.CALL_RESULT)
                     {
-                        Intent mediaScanIntent = new Intent("android.intent.action.MEDIA_SCANNER_SCAN_FILE");
+                        Intent mediaScanIntent = new Intent(Intent.ActionMediaScannerScanFile);
                         uri = Android.Net.Uri.FromFile(Evnonor.Droid.Global.App._file);
                         mediaScanIntent.SetData(uri);
                         Activity.SendBroadcast(mediaScanIntent);
@@ -260,7 +260,7 @@ namespace Evnonor.Droid
                         {
                             if (result != null && !string.IsNullOrEmpty(result.Message))
                             {
-                                Toast.MakeText(Activity, result.Message.ToString(), ToastLength.Long).Show();
+                                Toast.MakeText(Activity, result.Message, ToastLength.Long).Show();
                                 mFile.DisposeSideResources();
                             }
                             else

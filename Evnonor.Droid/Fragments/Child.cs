@@ -113,7 +113,7 @@ namespace Evnonor.Droid.Fragments
                     //User made a picture using the camera
                     else if (requestCode == (int)Droid.GalleryRequests.CameraImageCapture)
                     {
-                        Intent mediaScanIntent = new Intent("android.intent.action.MEDIA_SCANNER_SCAN_FILE");
+                        Intent mediaScanIntent = new Intent(Intent.ActionMediaScannerScanFile);
                         imageUri = Android.Net.Uri.FromFile(App._file);
                         mediaScanIntent.SetData(imageUri);
                         Activity.SendBroadcast(mediaScanIntent);
@@ -316,7 +316,7 @@ namespace Evnonor.Droid.Fragments
         public override void OnActivityCreated(Bundle savedInstanceState)
         {
             base.OnActivityCreated(savedInstanceState);    
-            InitChildrennformation();
+            InitChildrenInformation();
         }
 
         async void MSaveBtn_Click1(object sender, EventArgs e)
@@ -378,7 +378,7 @@ namespace Evnonor.Droid.Fragments
             }           
         }
       
-        private void InitChildrennformation()
+        private void InitChildrenInformation()
         {
             if (LoginModel.AuthKey != null)
             {
@@ -434,7 +434,7 @@ namespace Evnonor.Droid.Fragments
                     LogEntryNet logEntry = new LogEntryNet
                     {
                         ProcessName = "Evnonor app",
-                        Title = "InitChildrennformation",
+                        Title = "InitChildrenInformation",
                         Message = ex.Message,
                         ExtendedProperties = new Dictionary<string, object>
                         {
@@ -476,7 +476,7 @@ namespace Evnonor.Droid.Fragments
                 LogEntryNet logEntry = new LogEntryNet
                 {
                     ProcessName = "Evnonor app",
-                    Title = "InitChildrennformation initViewValues",
+                    Title = "InitChildrenInformation initViewValues",
                     Message = e.Message,
                     ExtendedProperties = new Dictionary<string, object>
                     {

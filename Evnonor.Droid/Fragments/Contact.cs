@@ -441,8 +441,8 @@ namespace Evnonor.Droid.Fragments
             {
                 try
                 {
-                    var cacheUri = MainApplication.PATH_API + "/Evnonor/GetContactDetailsInformation";
-                    var client = new RestClient(cacheUri);
+                    var url = MainApplication.PATH_API + "/Evnonor/GetContactDetailsInformation";
+                    var client = new RestClient(url);
                     var request = new RestRequest(Method.GET);
                     request.AddHeader("Authorization", "Basic " + LoginModel.AuthKey);
                     request.AddHeader("Content-Type", "application/json");
@@ -525,7 +525,6 @@ namespace Evnonor.Droid.Fragments
                     this.mMCode.Text = info.MobilephoneCountryCodeID.ToString();
                 this.mMTelephone.InitEditText(this.mMTxtErrTelephone, false, this.mDisableMode, info.Mobilephone);
 
-                info.FaxNumberFull = info.FaxNumberFull;
                 this.mFSpinnerTelephone.InitSpinnerValueWithRepetition(info.FaxNumberCountryCodeID);
                 if (info.FaxNumberCountryCodeID > 0)
                     this.mFCode.Text = info.FaxNumberCountryCodeID.ToString();

@@ -50,7 +50,6 @@ namespace Evnonor.Droid.ModelEntities
             {
                 var loginModel = JsonConvert.DeserializeObject<LoginEvnonorModel>(json);
                 LoginModelAccess.Instance.InstanceLoginData = loginModel;
-                LoginModelAccess.mLoginModelAccess.mInstanceLoginData = loginModel;
                 return true;
             }
             return false;

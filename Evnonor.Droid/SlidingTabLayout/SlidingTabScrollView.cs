@@ -149,8 +149,7 @@ namespace Evnonor.Droid.SlidingTabLayout
 			{
 				return;
 			}
-			var tabStrip = mTabStrip;
-			var selectedTitle = tabStrip.GetChildAt(tabIndex);
+			var selectedTitle = mTabStrip.GetChildAt(tabIndex);
 			if (selectedTitle != null)
 			{
 				int scrollAmountX = selectedTitle.Left + extraOffset;
@@ -191,17 +190,15 @@ namespace Evnonor.Droid.SlidingTabLayout
 
 		public void PopulateTabStrip(ObservableCollection<View> views, Color color)
 		{
-			var TabsWidth = mTabStrip.LayoutParameters.Width;
 			mTabStrip.SetBackgroundColor(color);
 			PagerAdapter adapter = mViewPager.Adapter;
 			for (var i = 0; i < adapter.Count; i++)
 			{
-				var tabTextView = (LinearLayout)views[i];
+				var tabTextView = views[i];
 				tabTextView.Tag = i;
 				if (tabTextView.Parent != null)
 					((ViewGroup)tabTextView.Parent).RemoveView(tabTextView);
 				var metrics = Resources.DisplayMetrics;
-				var widthDp = ConvertPixelsToDp(metrics.WidthPixels);
 				var density = Resources.DisplayMetrics.Density;
 				var layoutParams = new LinearLayout.LayoutParams((metrics.WidthPixels) / 4, (int)(58 * density));
 				tabTextView.LayoutParameters = layoutParams;
@@ -250,11 +247,6 @@ namespace Evnonor.Droid.SlidingTabLayout
 			mTabStrip.ShowTab(position);
 
 			mShowTab[position] = true;
-		}
-		private int ConvertPixelsToDp(float pixelValue)
-		{
-			var dp = (int)((pixelValue) / Resources.DisplayMetrics.Density);
-			return dp;
 		}
 
 		//TabView click handler

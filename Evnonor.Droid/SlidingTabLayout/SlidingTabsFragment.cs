@@ -40,7 +40,7 @@ namespace Evnonor.Droid.SlidingTabLayout
 			Pager = view.FindViewById<ViewPager>(Resource.Id.viewpager);
 			Tabs = view.FindViewById<SlidingTabScrollView>(Resource.Id.sliding_tabs);
 
-			viewTabs = inflater.Inflate((Resource.Layout.tabview), container, false);
+			viewTabs = inflater.Inflate(Resource.Layout.tabview, container, false);
 			var text1 = viewTabs.FindViewById<TextView>(Resource.Id.text1);
 			text1.Typeface = Global.FontsAccess.MainFont;
 			var text2 = viewTabs.FindViewById<TextView>(Resource.Id.text2);

@@ -181,7 +181,7 @@ namespace Evnonor.Droid.myActivity
             string telephoneCode = mSpinnerTelephone.ValidateSpinner2(mTxtErrTelephoneCode);
             if (telephoneCode != null)
             {
-                appInfo.utm_phonecountry = telephoneCode.ToString();
+                appInfo.utm_phonecountry = telephoneCode;
                 mSpinnerTelephone.Tag = true;
             }
             else
