@@ -46,7 +46,7 @@ namespace Evnonor.Droid
             // Make sure we reset the activity stack for
             // API 11+ as close as possible to the issues solved
             // by FLAG_ACTIVITY_CLEAR_TOP in older versions of Android
-            if ((int)Build.VERSION.SdkInt >= 11)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
             {
                 intent.SetFlags(ActivityFlags.ClearTask
                     | ActivityFlags.NewTask);

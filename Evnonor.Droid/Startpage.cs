@@ -118,7 +118,7 @@ namespace Evnonor.Droid
         private void StartMain(bool flag)
         {
             Intent intent = new Intent(this, typeof(MainActivity));
-            if ((int)Build.VERSION.SdkInt >= 11)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
             {
                 intent.SetFlags(ActivityFlags.ClearTask
                     | ActivityFlags.NewTask);

@@ -658,7 +658,7 @@ namespace Droid.Extensions
         {
             try
             {
-                if ((int)Build.VERSION.SdkInt >= 19)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
                 {
                     string imageId = "";
                     using (ICursor cursor = context.ContentResolver.Query(uri, null, null, null, null))
@@ -786,7 +786,7 @@ namespace Droid.Extensions
 
         public static bool IsOnline(this Activity context)
         {
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Android.Net.ConnectivityManager cm = (Android.Net.ConnectivityManager)context.GetSystemService(Context.ConnectivityService);
                 Android.Net.NetworkInfo activeNetwork = cm.ActiveNetworkInfo;

@@ -427,7 +427,7 @@ namespace Evnonor.Droid.SlidingTabLayout
 			textView.SetTextSize(ComplexUnitType.Sp, TAB_VIEW_TEXT_SIZE_SP);
 			textView.Typeface = Typeface.DefaultBold;
 
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 11)
+			if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
 			{
 				TypedValue outValue = new TypedValue();
 
@@ -435,7 +435,7 @@ namespace Evnonor.Droid.SlidingTabLayout
 				textView.SetBackgroundResource(outValue.ResourceId);
 			}
 
-			if ((int)Android.OS.Build.VERSION.SdkInt >= 14)
+			if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.IceCreamSandwich)
 			{
 				textView.SetAllCaps(true);
 			}

@@ -52,7 +52,7 @@ namespace Evnonor.Droid.myActivity
             base.OnRestoreInstanceState(savedInstanceState);
 
             Intent intent = new Intent(this, typeof(MainActivity));
-            if ((int)Build.VERSION.SdkInt >= 11)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
             {
                 intent.SetFlags(ActivityFlags.NewTask
                     | ActivityFlags.ClearTask);

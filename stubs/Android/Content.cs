@@ -444,7 +444,7 @@ namespace Android.OS
         public bool GetBoolean(string key) => Get(key, false);
     }
 
-    public enum BuildVersionCodes { M = 23 }
+    public enum BuildVersionCodes { Honeycomb = 11, IceCreamSandwich = 14, Kitkat = 19, Lollipop = 21, M = 23 }
 
     // A phone of API level 23 (runtime permissions, file:// URIs still allowed in intents).
     public static class Build
