@@ -922,7 +922,7 @@ namespace Evnonor.Droid
                         if (IsAdded == false)
                             return;
 
-                        if ((int)response.StatusCode == 200)
+                        if (response.StatusCode == System.Net.HttpStatusCode.OK)
                         {
                             if (response.Data != null)
                             {
@@ -1028,11 +1028,11 @@ namespace Evnonor.Droid
 
                     if (!info.Thumbnail)
                     {
-                        mImageView.SetImageBitmap(mImage.DecodeBitmapFromByteArray(mImage.ImageBytes, width, height, (string)null));
+                        mImageView.SetImageBitmap(mImage.DecodeBitmapFromByteArray(mImage.ImageBytes, width, height, null));
                     }
                     else
                     {
-                        mImageView.SetImageBitmap(mImage.DecodeBitmapFromByteArrayForThumbnail(mImage.ImageBytes, width, height, (string)null));
+                        mImageView.SetImageBitmap(mImage.DecodeBitmapFromByteArrayForThumbnail(mImage.ImageBytes, width, height, null));
                     }
                     if (IsAdded == false)
                         return;
