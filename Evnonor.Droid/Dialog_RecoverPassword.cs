@@ -46,7 +46,7 @@ namespace Evnonor.Droid
                 if (success == 1)
                 {
                     Toast.MakeText(Activity, GetString(DalreNia.Resource.String.dialogEmailSentTitle), ToastLength.Long).Show();
-                    global::Droid.Extensions.Extensions.Closekeyboard(Activity);
+                    Activity.Closekeyboard();
                     mbtnDialogOK.Enabled = true;
                     DismissAllowingStateLoss();
                 }

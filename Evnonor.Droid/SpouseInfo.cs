@@ -125,7 +125,7 @@ namespace Evnonor.Droid
 
                     if (data != null && data.Data != null)
                     {
-                        mimeType = global::Droid.Extensions.Extensions.GetMimeType(data.Data, Activity);
+                        mimeType = data.Data.GetMimeType(Activity);
                         if (mimeType == null)
                         {
                             Toast.MakeText(Activity, GetString(Resource.String.UnsupportedFormat), ToastLength.Long).Show();
@@ -142,7 +142,7 @@ namespace Evnonor.Droid
                     if (requestCode == MyImage.FILE_RESULT)
                     {
                         uri = data.Data;
-                        path = global::Droid.Extensions.Extensions.GetPathToImageV2(Activity, data.Data);
+                        path = Activity.GetPathToImageV2(data.Data);
                     }
                     //From camera
                     else if (requestCode == MyImage.CALL_RESULT)
@@ -414,7 +414,7 @@ namespace Evnonor.Droid
             mValidationMode = false;
 
             var status = LoginModel.Status;
-            mDisableMode = global::Droid.Extensions.Extensions.GetIfToDisable(status);
+            mDisableMode = status.GetIfToDisable();
 
             mAllViews = new List<Android.Views.View>();
 
@@ -683,7 +683,7 @@ namespace Evnonor.Droid
 
                 int? selection;
 
-                selection = global::Droid.Extensions.Extensions.ValidateSpinner(mBirthDateDay, mTxtErrBirthDate);
+                selection = mBirthDateDay.ValidateSpinner(mTxtErrBirthDate);
                 if (selection.HasValue)
                 {
                     birthDateDay = selection.Value;
@@ -694,7 +694,7 @@ namespace Evnonor.Droid
                     mBirthDateParent.Tag = false;
                     valid = false;
                 }
-                selection = global::Droid.Extensions.Extensions.ValidateSpinner(mBirthDateMonth, mTxtErrBirthDate);
+                selection = mBirthDateMonth.ValidateSpinner(mTxtErrBirthDate);
                 if (selection.HasValue)
                 {
                     birthDateMonth = selection.Value;
@@ -705,7 +705,7 @@ namespace Evnonor.Droid
                     mBirthDateParent.Tag = false;
                     valid = false;
                 }
-                selection = global::Droid.Extensions.Extensions.ValidateSpinner(mBirthDateYear, mTxtErrBirthDate);
+                selection = mBirthDateYear.ValidateSpinner(mTxtErrBirthDate);
                 if (selection.HasValue)
                 {
                     birthDateYear = selection.Value;
@@ -719,7 +719,7 @@ namespace Evnonor.Droid
 
                 if (birthDateDay > 0 && birthDateMonth > 0 && birthDateYear > 0)
                 {
-                    applicantInformation.BirthDate = global::Droid.Extensions.Extensions.GetBirthDate(this, birthDateDay, birthDateMonth, birthDateYear);
+                    applicantInformation.BirthDate = this.GetBirthDate(birthDateDay, birthDateMonth, birthDateYear);
                     if (!FormValidation.ValidateDate(applicantInformation.BirthDate, mTxtErrBirthDate, mBirthDateDay))
                     {
                         mBirthDateParent.Tag = false;
@@ -762,7 +762,7 @@ namespace Evnonor.Droid
 
                 }
 
-                selection = global::Droid.Extensions.Extensions.ValidateSpinner(mSpinnerBirthCountry, mTxtErrBirthCountry);
+                selection = mSpinnerBirthCountry.ValidateSpinner(mTxtErrBirthCountry);
                 if (selection.HasValue)
                 {
                     applicantInformation.BirthCountryID = selection.Value;
@@ -772,7 +772,7 @@ namespace Evnonor.Droid
                     valid = false;
                 }
 
-                selection = global::Droid.Extensions.Extensions.ValidateSpinner(mSpinnerNativityCountry, mTxtErNativityCountry);
+                selection = mSpinnerNativityCountry.ValidateSpinner(mTxtErNativityCountry);
                 if (selection.HasValue)
                 {
                     applicantInformation.NativityCountryID = selection.Value;
@@ -785,7 +785,7 @@ namespace Evnonor.Droid
                 }
 
 
-                selection = global::Droid.Extensions.Extensions.ValidateSpinner(mSpinnerEducationLevel, mTxtErrEducationLevel);
+                selection = mSpinnerEducationLevel.ValidateSpinner(mTxtErrEducationLevel);
                 if (selection.HasValue)
                 {
                     applicantInformation.EducationLevelID = selection.Value;
@@ -797,7 +797,7 @@ namespace Evnonor.Droid
                 }
 
 
-                selection = global::Droid.Extensions.Extensions.ValidateSpinner(mSpinnerResidenceCountry, mTxtErrResidenceCountry);
+                selection = mSpinnerResidenceCountry.ValidateSpinner(mTxtErrResidenceCountry);
                 if (selection.HasValue)
                 {
                     applicantInformation.ResidentialCountryID = selection.Value;
@@ -826,10 +826,10 @@ namespace Evnonor.Droid
 
                 if (valid)
                 {
-                    applicantInformation.ProfessionID = global::Droid.Extensions.Extensions.GetValueSpinner(mSpinnerProfession);
+                    applicantInformation.ProfessionID = mSpinnerProfession.GetValueSpinner();
 
                     mProgressBarNext.Visibility = ViewStates.Visible;
-                    global::Droid.Extensions.Extensions.Closekeyboard(Activity);
+                    Activity.Closekeyboard();
 
                     var updateResult = await Proxy.SaveSpouseInformation(applicantInformation);
                     var updateTabResult = updateResult;
@@ -866,7 +866,7 @@ namespace Evnonor.Droid
                 }
                 else
                 {
-                    global::Droid.Extensions.Extensions.ScrollToFirstError(mScrollViewApplicant, mAllViews);
+                    mScrollViewApplicant.ScrollToFirstError(mAllViews);
 
                 }
             }
@@ -911,7 +911,7 @@ namespace Evnonor.Droid
 
                     request.AddHeader("Content-Type", "application/json");
 
-                    int thumbnailImageMaxSize = global::Droid.Extensions.Extensions.ConvertDpToPixels(MainApplication.THUMBNAIL_MAX_SIZE_DP, mImageView);
+                    int thumbnailImageMaxSize = MainApplication.THUMBNAIL_MAX_SIZE_DP.ConvertDpToPixels(mImageView);
                     // + 1 dp not necessary because is included in the max size
                     request.AddParameter("thumbnailLargestSide", thumbnailImageMaxSize);
                     request.AddParameter("attachCV", (!MainApplication.CACHE_MODE_CV || mStaleCacheFile));
@@ -991,32 +991,32 @@ namespace Evnonor.Droid
         {
             try
             {
-                global::Droid.Extensions.Extensions.InitEditText(mFirstName, mTxtErrFirstName, true, mDisableMode, info.FirstName);
-                global::Droid.Extensions.Extensions.InitEditText(mLastName, mTxtErrLastName, true, mDisableMode, info.LastName);
-                global::Droid.Extensions.Extensions.InitEditText(mBirthCity, mTxtErrBirthCity, true, mDisableMode, info.BirthCity);
+                mFirstName.InitEditText(mTxtErrFirstName, true, mDisableMode, info.FirstName);
+                mLastName.InitEditText(mTxtErrLastName, true, mDisableMode, info.LastName);
+                mBirthCity.InitEditText(mTxtErrBirthCity, true, mDisableMode, info.BirthCity);
 
 
-                global::Droid.Extensions.Extensions.InitEditText(mMiddleName, mTxtErrMiddleName, false, mDisableMode, info.MiddleName);
+                mMiddleName.InitEditText(mTxtErrMiddleName, false, mDisableMode, info.MiddleName);
 
 
 
                 mTxtWelcome2.Text = info.FirstName + " " + info.LastName;
 
-                global::Droid.Extensions.Extensions.InitSpinnerValue(mSpinnerGender, info.IsMale.HasValue ? (info.IsMale.Value == true ? 1 : 2) : 0);
-                global::Droid.Extensions.Extensions.InitSpinnerValue(mSpinnerBirthCountry, info.BirthCountryID);
+                mSpinnerGender.InitSpinnerValue(info.IsMale.HasValue ? (info.IsMale.Value == true ? 1 : 2) : 0);
+                mSpinnerBirthCountry.InitSpinnerValue(info.BirthCountryID);
 
-                global::Droid.Extensions.Extensions.InitSpinnerValue(this.mBirthDateDay, info.BirthDate.HasValue ? info.BirthDate.Value.Day : 0);
-                global::Droid.Extensions.Extensions.InitSpinnerValue(this.mBirthDateMonth, info.BirthDate.HasValue ? info.BirthDate.Value.Month : 0);
-                global::Droid.Extensions.Extensions.InitSpinnerValue(this.mBirthDateYear, info.BirthDate.HasValue ? info.BirthDate.Value.Year : 0);
+                this.mBirthDateDay.InitSpinnerValue(info.BirthDate.HasValue ? info.BirthDate.Value.Day : 0);
+                this.mBirthDateMonth.InitSpinnerValue(info.BirthDate.HasValue ? info.BirthDate.Value.Month : 0);
+                this.mBirthDateYear.InitSpinnerValue(info.BirthDate.HasValue ? info.BirthDate.Value.Year : 0);
 
-                global::Droid.Extensions.Extensions.InitSpinnerValue(mSpinnerNativityCountry, info.NativityCountryID);
-                global::Droid.Extensions.Extensions.InitSpinnerValue(mSpinnerResidenceCountry, info.ResidentialCountryID);
-                global::Droid.Extensions.Extensions.InitSpinnerValue(mSpinnerEducationLevel, info.EducationLevelID);
+                mSpinnerNativityCountry.InitSpinnerValue(info.NativityCountryID);
+                mSpinnerResidenceCountry.InitSpinnerValue(info.ResidentialCountryID);
+                mSpinnerEducationLevel.InitSpinnerValue(info.EducationLevelID);
 
 
                 if (info.ProfessionID.HasValue)
                 {
-                    global::Droid.Extensions.Extensions.InitSpinnerValue(mSpinnerProfession, info.ProfessionID.Value);
+                    mSpinnerProfession.InitSpinnerValue(info.ProfessionID.Value);
                 }
 
 
@@ -1094,7 +1094,7 @@ namespace Evnonor.Droid
                 mValidationMode = true;
 
 
-                global::Droid.Extensions.Extensions.Closekeyboard(Activity);
+                Activity.Closekeyboard();
                 mProgressBarApplicantContainer.Visibility = ViewStates.Gone;
                 mLockUI = false;
 
@@ -1126,19 +1126,19 @@ namespace Evnonor.Droid
         private void InitFormFields()
         {
 
-            global::Droid.Extensions.Extensions.InitSpinner(mSpinnerGender, mTxtErrGender, Resource.Array.genders, mDisableMode, this);
-            global::Droid.Extensions.Extensions.InitSpinner(mSpinnerBirthCountry, mTxtErrBirthCountry, Resource.Array.countries, mDisableMode, this);
+            mSpinnerGender.InitSpinner(mTxtErrGender, Resource.Array.genders, mDisableMode, this);
+            mSpinnerBirthCountry.InitSpinner(mTxtErrBirthCountry, Resource.Array.countries, mDisableMode, this);
 
-            global::Droid.Extensions.Extensions.InitSpinnerGroup(mBirthDateDay, mTxtErrBirthDate, Resource.Array.days, mListSpinnerGroup1, mDisableMode, this);
-            global::Droid.Extensions.Extensions.InitSpinnerGroup(mBirthDateMonth, mTxtErrBirthDate, Resource.Array.months, mListSpinnerGroup2, mDisableMode, this);
-            global::Droid.Extensions.Extensions.InitSpinnerFromAge(mBirthDateYear, mTxtErrBirthDate, Resource.Array.years, 21, this, mDisableMode, mListSpinnerGroup3);
-            global::Droid.Extensions.Extensions.InitSpinner(mSpinnerNativityCountry, mTxtErNativityCountry, Resource.Array.countries, mDisableMode, this, true, Resource.String.mandatoryContinent);
-            global::Droid.Extensions.Extensions.InitSpinner(mSpinnerResidenceCountry, mTxtErrResidenceCountry, Resource.Array.countries, mDisableMode, this, true, Resource.String.mandatoryResidenceCountry);
-            global::Droid.Extensions.Extensions.InitSpinner(mSpinnerEducationLevel, mTxtErrEducationLevel, Resource.Array.educationLevels, mDisableMode, this);
-            global::Droid.Extensions.Extensions.InitSpinner(mSpinnerProfession, mTxtErrProfession, Resource.Array.professions, mDisableMode, this, false);
+            mBirthDateDay.InitSpinnerGroup(mTxtErrBirthDate, Resource.Array.days, mListSpinnerGroup1, mDisableMode, this);
+            mBirthDateMonth.InitSpinnerGroup(mTxtErrBirthDate, Resource.Array.months, mListSpinnerGroup2, mDisableMode, this);
+            mBirthDateYear.InitSpinnerFromAge(mTxtErrBirthDate, Resource.Array.years, 21, this, mDisableMode, mListSpinnerGroup3);
+            mSpinnerNativityCountry.InitSpinner(mTxtErNativityCountry, Resource.Array.countries, mDisableMode, this, true, Resource.String.mandatoryContinent);
+            mSpinnerResidenceCountry.InitSpinner(mTxtErrResidenceCountry, Resource.Array.countries, mDisableMode, this, true, Resource.String.mandatoryResidenceCountry);
+            mSpinnerEducationLevel.InitSpinner(mTxtErrEducationLevel, Resource.Array.educationLevels, mDisableMode, this);
+            mSpinnerProfession.InitSpinner(mTxtErrProfession, Resource.Array.professions, mDisableMode, this, false);
 
 
-            global::Droid.Extensions.Extensions.SyncSpinnerNativityAndBirthCountry(mSpinnerBirthCountry, mSpinnerNativityCountry);
+            mSpinnerBirthCountry.SyncSpinnerNativityAndBirthCountry(mSpinnerNativityCountry);
 
         }
 

@@ -4,6 +4,7 @@ using Android.Runtime;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
+using Droid.Extensions;
 using Evnonor.Droid.Global;
 using DalreNia.ModelEntities;
 using System;
@@ -88,18 +89,18 @@ namespace Evnonor.Droid
                 case StartPageCode.NoInternet:
                     HideButtons();
                     mTryAgainButton.Visibility = ViewStates.Visible;
-                    global::Droid.Extensions.Extensions.ShowAlert(Activity, GetString(Resource.String.ProxyErrorInternetLong), GetString(Resource.String.ProxyErrorInternet2));
+                    Activity.ShowAlert(GetString(Resource.String.ProxyErrorInternetLong), GetString(Resource.String.ProxyErrorInternet2));
                     break;
                 case StartPageCode.NoMemory:
                     HideButtons();
                     mTryAgainButton.Visibility = ViewStates.Visible;
-                    global::Droid.Extensions.Extensions.ShowAlert(Activity, GetString(Resource.String.device_error_low_memory), GetString(Resource.String.device_error_low_memory_expmsg));
+                    Activity.ShowAlert(GetString(Resource.String.device_error_low_memory), GetString(Resource.String.device_error_low_memory_expmsg));
                     break;
             }
 
             txt_link_about.Click += (e, i) => {
 
-                global::Droid.Extensions.Extensions.StartWebIntent(Activity,"http://www.lottery-info.example/about/");
+                Activity.StartWebIntent("http://www.lottery-info.example/about/");
             };
             return view;
         }
@@ -132,7 +133,7 @@ namespace Evnonor.Droid
                 if (vu != null && vu.TimedOut)
                 {
                     mTryAgainButton.Visibility = ViewStates.Visible;
-                    global::Droid.Extensions.Extensions.ShowAlert(Activity, GetString(Resource.String.timeoutErrorLongerMsg), GetString(Resource.String.timeoutErrorLongerMsgExp));
+                    Activity.ShowAlert(GetString(Resource.String.timeoutErrorLongerMsg), GetString(Resource.String.timeoutErrorLongerMsgExp));
                     return;
                 }
 
@@ -140,7 +141,7 @@ namespace Evnonor.Droid
                 {
                     if (currVer < vu.MustUpdate)
                     {
-                        global::Droid.Extensions.Extensions.ShowAlert(Activity, GetString(Resource.String.NewVersionMandatory), GetString(Resource.String.downloadnewversion));
+                        Activity.ShowAlert(GetString(Resource.String.NewVersionMandatory), GetString(Resource.String.downloadnewversion));
                         return;
                     }
                     else
@@ -160,7 +161,7 @@ namespace Evnonor.Droid
                 }
                 else if (vu == null)
                 {
-                    global::Droid.Extensions.Extensions.ShowAlert(Activity, GetString(Resource.String.ProxyErrorInternetLong), GetString(Resource.String.ProxyErrorInternet2));
+                    Activity.ShowAlert(GetString(Resource.String.ProxyErrorInternetLong), GetString(Resource.String.ProxyErrorInternet2));
                     mTryAgainButton.Visibility = ViewStates.Visible;
                     return;
                 }

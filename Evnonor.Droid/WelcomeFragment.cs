@@ -2,6 +2,7 @@ using Android.OS;
 using Android.Support.V4.App;
 using Android.Views;
 using Android.Widget;
+using Droid.Extensions;
 using Evnonor.Droid.Global;
 using Evnonor.Droid.ModelEntities;
 using DalreNia.Enums;
@@ -134,18 +135,18 @@ namespace Evnonor.Droid
                 }
 
                 // Check internet
-                if (global::Droid.Extensions.Extensions.IsOnline(Activity) == false)
+                if (Activity.IsOnline() == false)
                 {
-                    global::Droid.Extensions.Extensions.ShowAlert(Activity, GetString(Resource.String.ProxyErrorInternetLong), GetString(Resource.String.ProxyErrorInternet2));
+                    Activity.ShowAlert(GetString(Resource.String.ProxyErrorInternetLong), GetString(Resource.String.ProxyErrorInternet2));
                     ShowTryAgain();
                     return;
                 }
 
                 // Check the app has the minimun memory
-                bool lowMemory = global::Droid.Extensions.Extensions.GetMemory(Activity) < MainApplication.APP_MIN_MEMORY_SIZE;
+                bool lowMemory = Activity.GetMemory() < MainApplication.APP_MIN_MEMORY_SIZE;
                 if (lowMemory)
                 {
-                    global::Droid.Extensions.Extensions.ShowAlert(Activity, GetString(Resource.String.device_error_low_memory), GetString(Resource.String.device_error_low_memory_expmsg));
+                    Activity.ShowAlert(GetString(Resource.String.device_error_low_memory), GetString(Resource.String.device_error_low_memory_expmsg));
                     return;
                 }
 
@@ -200,7 +201,7 @@ namespace Evnonor.Droid
             //Check initial response
             if (model == null)
             {
-                global::Droid.Extensions.Extensions.ShowAlert(Activity, GetString(Resource.String.ProxyErrorInternetLong), GetString(Resource.String.ProxyErrorInternet2));
+                Activity.ShowAlert(GetString(Resource.String.ProxyErrorInternetLong), GetString(Resource.String.ProxyErrorInternet2));
                 ShowTryAgain();
                 return false;
             }
@@ -215,7 +216,7 @@ namespace Evnonor.Droid
 
             if (vu != null && vu.TimedOut)
             {
-                global::Droid.Extensions.Extensions.ShowAlert(Activity, GetString(Resource.String.timeoutErrorLongerMsg), GetString(Resource.String.timeoutErrorLongerMsgExp));
+                Activity.ShowAlert(GetString(Resource.String.timeoutErrorLongerMsg), GetString(Resource.String.timeoutErrorLongerMsgExp));
                 ShowTryAgain();
                 return false;
             }
@@ -240,7 +241,7 @@ namespace Evnonor.Droid
             }
             else if (vu == null)
             {
-                global::Droid.Extensions.Extensions.ShowAlert(Activity, GetString(Resource.String.ProxyErrorInternetLong), GetString(Resource.String.ProxyErrorInternet2));
+                Activity.ShowAlert(GetString(Resource.String.ProxyErrorInternetLong), GetString(Resource.String.ProxyErrorInternet2));
                 ShowTryAgain();
                 return false;
             }

@@ -36,7 +36,7 @@ namespace Evnonor.Droid.Fragments
         private LayoutInflater mInflator;
         private ViewGroup mContainer;
         private List<MyImage> mImages;
-        private List<Dictionary<string, global::Android.Views.View>> mAllViews;
+        private List<Dictionary<string, Android.Views.View>> mAllViews;
         private BackgroundWorker mWorker;
 
         private bool mValidationMode;
@@ -44,9 +44,9 @@ namespace Evnonor.Droid.Fragments
         private FormStatus mStatus;
 
         private Button mSaveBtn;
-        private global::Android.Widget.ScrollView mScrollViewChildren;
-        private global::Android.Widget.ProgressBar mProgressBarNext;
-        private global::Android.Widget.RelativeLayout mProgressBarChildrenContainer;
+        private Android.Widget.ScrollView mScrollViewChildren;
+        private Android.Widget.ProgressBar mProgressBarNext;
+        private Android.Widget.RelativeLayout mProgressBarChildrenContainer;
         private RecyclerView mRecyclerViewChildren;
         RecyclerView.LayoutManager mLayoutManager;
         RecyclerAdapterChildren mAdapter;
@@ -267,14 +267,14 @@ namespace Evnonor.Droid.Fragments
             mChildrenViews = new System.Collections.ObjectModel.ObservableCollection<Android.Views.View>();
             Activity.Window.SetSoftInputMode(SoftInput.StateHidden);
             mImages = new List<MyImage>();
-            mAllViews = new List<Dictionary<string, global::Android.Views.View>>();
+            mAllViews = new List<Dictionary<string, Android.Views.View>>();
             mWorker = new BackgroundWorker();           
             mValidationMode = false;                 
             mStatus = LoginModel.Status;
             mDisableMode = mStatus.GetIfToDisable();
         }
 
-        public override global::Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container,
+        public override Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container,
             Bundle savedInstanceState)
         {
             mInflator = inflater;
@@ -306,9 +306,9 @@ namespace Evnonor.Droid.Fragments
             mRecyclerViewChildren.SetLayoutManager(mLayoutManager);
             mScrollViewChild = view.FindViewById<LinearLayout>(Resource.Id.svChildrenMain);
             mSaveBtn = view.FindViewById<Button>(Resource.Id.btnSave);
-            mScrollViewChildren = view.FindViewById<global::Android.Widget.ScrollView>(Resource.Id.svChildren);
-            mProgressBarNext = view.FindViewById<global::Android.Widget.ProgressBar>(Resource.Id.progressBarNext);
-            mProgressBarChildrenContainer = view.FindViewById<global::Android.Widget.RelativeLayout>(Resource.Id.progressBarChildrenContainer);         
+            mScrollViewChildren = view.FindViewById<Android.Widget.ScrollView>(Resource.Id.svChildren);
+            mProgressBarNext = view.FindViewById<Android.Widget.ProgressBar>(Resource.Id.progressBarNext);
+            mProgressBarChildrenContainer = view.FindViewById<Android.Widget.RelativeLayout>(Resource.Id.progressBarChildrenContainer);         
             mSaveBtn.Click += MSaveBtn_Click1;
             return view;
         }        
@@ -816,7 +816,7 @@ namespace Evnonor.Droid.Fragments
             //Children group header
             TextView txtChildTitle = view.FindViewById<TextView>(Resource.Id.txtChildTitle);
             txtChildTitle.Text = string.Format(Activity.GetString(Resource.String.Child_Title), mChildrenCount + 1);
-            TextView txtChildName = view.FindViewById<global::Android.Widget.TextView>(Resource.Id.txtChildName);
+            TextView txtChildName = view.FindViewById<Android.Widget.TextView>(Resource.Id.txtChildName);
 
             //Apply fonts
             txtChildName.Typeface = FontsAccess.MainFont;
@@ -872,8 +872,8 @@ namespace Evnonor.Droid.Fragments
             ImageView childInfo = view.FindViewById<ImageView>(Resource.Id.imgInfoChild);
             childInfo.Click += (s, e) =>
             {
-                ((MainActivity)Activity).ShowAlert(((global::Android.Content.Context)Activity).GetString(Resource.String.TitleInfoPersonalNumber),
-                    ((global::Android.Content.Context)Activity).GetString(Resource.String.Info_Kod_Personal));
+                ((MainActivity)Activity).ShowAlert(Activity.GetString(Resource.String.TitleInfoPersonalNumber),
+                    Activity.GetString(Resource.String.Info_Kod_Personal));
 
             };
             EditText mMiddleName = view.FindViewById<EditText>(Resource.Id.edtMiddleName);

@@ -115,7 +115,7 @@ namespace Evnonor.Droid.Fragments
             view.mContainerImg = itemView.FindViewById<RelativeLayout>(Resource.Id.applicant_picture_container_layout);
             view.mprogressBarApplicantPhoto = itemView.FindViewById<ProgressBar>(Resource.Id.progressBar_spouse_photo);
             LinearLayout.LayoutParams parms = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-            parms.SetMargins(0, 0, 0, global::Droid.Extensions.Extensions.ConvertDpToPixels(30, view.mMainView));
+            parms.SetMargins(0, 0, 0, 30.ConvertDpToPixels(view.mMainView));
             view.mMainView.LayoutParameters = parms;
             #endregion
             view.mAskmiddlename.Click += delegate
@@ -182,8 +182,8 @@ namespace Evnonor.Droid.Fragments
             if (!String.IsNullOrEmpty(info.Image))
             {
                 img.ImageBase64 = info.Image;
-                int yFragment = global::Droid.Extensions.Extensions.ConvertDpToPixels(117, img.ImageView);
-                int xFragment = global::Droid.Extensions.Extensions.ConvertDpToPixels(120, img.ImageView);
+                int yFragment = 117.ConvertDpToPixels(img.ImageView);
+                int xFragment = 120.ConvertDpToPixels(img.ImageView);
                 if (!info.Thumbnail)
                 {
                     img.ImageView.SetImageBitmap(img.DecodeBitmapFromByteArray(
@@ -799,7 +799,7 @@ namespace Evnonor.Droid.Fragments
             }
             else if(scrollToErrorView)
             {
-                var relativeHeight = ((ViewGroup)mRecyclerView).GetChildAt(posChildError).GetY();
+                var relativeHeight = mRecyclerView.GetChildAt(posChildError).GetY();
                 viewPos = (int)relativeHeight;
             }
             PendingScroll = viewPos;
@@ -929,7 +929,7 @@ namespace Evnonor.Droid.Fragments
             int pos = view.GetYPosition();
             if (position > 0)
             {
-                var relativeHeight = ((ViewGroup)mRecyclerView).GetChildAt(position).GetY();
+                var relativeHeight = mRecyclerView.GetChildAt(position).GetY();
                 pos = (int)relativeHeight + pos;
             }
             return pos;
