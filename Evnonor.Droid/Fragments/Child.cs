@@ -14,7 +14,6 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Webkit;
 using Android.Widget;
-using Droid;
 using Droid.Extensions;
 using RestSharp;
 using Evnonor.Droid.Global;
@@ -99,19 +98,19 @@ namespace Evnonor.Droid.Fragments
                         }
                         image.Mime = mime;
                     }
-                    else if (requestCode != (int)Droid.GalleryRequests.CameraImageCapture)
+                    else if (requestCode != (int)GalleryRequests.CameraImageCapture)
                     {
                         Toast.MakeText(Activity, GetString(Resource.String.Problem_Uploading_Photo), ToastLength.Long).Show();
                         return;
                     }
                     //User selected photo from gallery
-                    if (requestCode == (int)Droid.GalleryRequests.SelectPictureFromGallery)
+                    if (requestCode == (int)GalleryRequests.SelectPictureFromGallery)
                     {
                         imageUri = data.Data;
                         path = Activity.GetPathToImageV2(data.Data);
                     }
                     //User made a picture using the camera
-                    else if (requestCode == (int)Droid.GalleryRequests.CameraImageCapture)
+                    else if (requestCode == (int)GalleryRequests.CameraImageCapture)
                     {
                         Intent mediaScanIntent = new Intent(Intent.ActionMediaScannerScanFile);
                         imageUri = Android.Net.Uri.FromFile(App._file);
