@@ -179,7 +179,7 @@ namespace Evnonor.Droid
             }
         }
 
-        private void StartMain(bool flag)
+        private void StartMain(bool notFirstLaunch)
         { 
             mContinue(this, null);
         }

@@ -115,7 +115,7 @@ namespace Evnonor.Droid
             mLoginButton.Visibility = ViewStates.Visible;
         }
 
-        private void StartMain(bool flag)
+        private void StartMain(bool notFirstLaunch)
         {
             Intent intent = new Intent(this, typeof(MainActivity));
             if (Build.VERSION.SdkInt >= BuildVersionCodes.Honeycomb)
@@ -123,7 +123,7 @@ namespace Evnonor.Droid
                 intent.SetFlags(ActivityFlags.ClearTask
                     | ActivityFlags.NewTask);
             }
-            intent.PutExtra("notFirstLaunch", flag);
+            intent.PutExtra("notFirstLaunch", notFirstLaunch);
             this.OverridePendingTransition(Android.Resource.Animation.SlideInLeft, Android.Resource.Animation.SlideOutRight);
             this.StartActivity(intent);
         }

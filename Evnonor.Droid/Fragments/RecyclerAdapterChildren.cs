@@ -611,13 +611,12 @@ namespace Evnonor.Droid.Fragments
             }
             for (int i = 0; i < mChildrenViews.Count; i++)
             {
-                bool flag;
-                flag = true;
+                bool childValid = true;
                 var view = mChildrenViews[i];
                 MyImage img = mImages[i];
                 if (!img.IsValidPhoto)
                 {
-                    flag = false;
+                    childValid = false;
                     FormValidation.ShowImageError(img, img.ImageStatusMsg);
                     if (errorView == null)
                     {
@@ -632,7 +631,7 @@ namespace Evnonor.Droid.Fragments
                 }
                 else
                 {
-                    flag = false;
+                    childValid = false;
                     if (errorView == null)
                     {
                         errorView = view.mFirstName;
@@ -646,7 +645,7 @@ namespace Evnonor.Droid.Fragments
                 }
                 else
                 {
-                    flag = false;
+                    childValid = false;
                     if (errorView == null)
                     {
                         errorView = view.mLastName;
@@ -665,7 +664,7 @@ namespace Evnonor.Droid.Fragments
                 }
                 else
                 {
-                    flag = false;
+                    childValid = false;
                     if (errorView == null)
                     {
                         errorView = view.mSpinnerGender;
@@ -683,7 +682,7 @@ namespace Evnonor.Droid.Fragments
                 }
                 else
                 {
-                    flag = false;
+                    childValid = false;
                     if (errorView == null)
                     {
                         errorView = view.mBirthDateParent;
@@ -698,7 +697,7 @@ namespace Evnonor.Droid.Fragments
                 }
                 else
                 {
-                    flag = false;
+                    childValid = false;
                     if (errorView == null)
                     {
                         errorView = view.mBirthDateParent;
@@ -713,7 +712,7 @@ namespace Evnonor.Droid.Fragments
                 }
                 else
                 {
-                    flag = false;
+                    childValid = false;
                     if (errorView == null)
                     {
                         errorView = view.mBirthDateParent;
@@ -726,7 +725,7 @@ namespace Evnonor.Droid.Fragments
                     mChildDataList[i].BirthDate = mFragment.GetBirthDate(day, month, year);
                     if (!FormValidation.ValidateDate(mChildDataList[i].BirthDate, view.mTxtErrBirthDate, view.mBirthDateDay))
                     {
-                        flag = false;
+                        childValid = false;
                         if (errorView == null)
                         {
                             errorView = view.mBirthDateParent;
@@ -741,7 +740,7 @@ namespace Evnonor.Droid.Fragments
                         mChildDataList[i].BirthDateYear = year;
                         if (!FormValidation.ValidateAgeUnder21(mChildDataList[i].BirthDate.Value, view.mTxtErrBirthDate2, view.mBirthDateYear))
                         {
-                            flag = false;
+                            childValid = false;
                             if (errorView == null)
                             {
                                 errorView = view.mBirthDateParent;
@@ -760,7 +759,7 @@ namespace Evnonor.Droid.Fragments
                 }
                 else
                 {
-                    flag = false;
+                    childValid = false;
                     if (errorView == null)
                     {
                         errorView = view.mSpinnerBirthCountry;
@@ -774,7 +773,7 @@ namespace Evnonor.Droid.Fragments
                 }
                 else
                 {
-                    flag = false;
+                    childValid = false;
                     if (errorView == null)
                     {
                         errorView = view.mBirthCity;
@@ -782,7 +781,7 @@ namespace Evnonor.Droid.Fragments
                         viewPos = GetPosition(posChildError, mChildrenViews[0].mBirthCity);
                     }
                 }
-                if (!flag)
+                if (!childValid)
                 {
                     if (!view.IsOpen)
                     {
