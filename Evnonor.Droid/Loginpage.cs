@@ -86,14 +86,14 @@ namespace Evnonor.Droid
             mLoginBtn.Click += (e, i) =>
             {
                 mLoginBtn.Enabled = false;
-                bool flag = true;
+                bool formValid = true;
                 if(!FormValidation.ValidateRequiredEditText(mUsernameinputlogin, 1, null, username_inputlogin_error)
                   || !FormValidation.ValidateRequiredEditText(mPasswordInputlogin, 1, 5, password_inputlogin_error))
                 {
-                    flag = false;
+                    formValid = false;
                 }
 
-                if (flag)
+                if (formValid)
                 {
                     Login();
                 }

@@ -250,12 +250,12 @@ namespace Evnonor.Droid.SlidingTabLayout
 		}
 
 		//TabView click handler
-		bool flag = false;
+		bool tabClicked = false;
 		bool ignore = false;
 		private void Tabview_Click(object sender, EventArgs e)
 		{
 			var view = (View)sender;
-			flag = true;
+			tabClicked = true;
 			ignore = true;
 
 			var viewTag = (int)view.Tag;
@@ -315,9 +315,9 @@ namespace Evnonor.Droid.SlidingTabLayout
 				tabs[i].SetBackgroundResource(Resource.Drawable.GrayHeaderBackgroundView);
 			}
 
-			if (flag == true)
+			if (tabClicked == true)
 			{
-				flag = false;
+				tabClicked = false;
 				tabs[activeTabIndex].SetBackgroundResource(Resource.Drawable.RedHeaderBackgroundDetailView);
 				return;
 			}
