@@ -865,8 +865,7 @@ namespace Evnonor.Droid
                 Activity.ShowAlert(GetString(Resource.String.please_wait), GetString(Resource.String.need_to_wait));
                 return;
             }
-            int memory = (int)Activity.GetMemory();
-            if (memory < MainApplication.UPLOAD_FILE_MIN_MEMORY_SIZE)
+            if (Activity.GetMemory() < MainApplication.UPLOAD_FILE_MIN_MEMORY_SIZE)
             {
                 Activity.ShowAlert(GetString(Resource.String.less_memory_lbl), GetString(Resource.String.less_memory_msg));
             }
@@ -1548,8 +1547,7 @@ namespace Evnonor.Droid
                 Activity.ShowAlert(GetString(Resource.String.please_wait), GetString(Resource.String.need_to_wait));
                 return;
             }
-            int memory = (int)Activity.GetMemory();
-            if(memory < MainApplication.UPLOAD_PHOTO_MIN_MEMORY_SIZE)
+            if(Activity.GetMemory() < MainApplication.UPLOAD_PHOTO_MIN_MEMORY_SIZE)
             {
                 Activity.ShowAlert(GetString(Resource.String.less_memory_lbl), GetString(Resource.String.less_memory_msg));
             }
