@@ -139,15 +139,14 @@ namespace Evnonor.Droid.Global
             catch (Exception ex)
             {
 
-                var distult = new ResultUpload {  Message = ex.Message, Valid = false };
-                return distult;
+                return new ResultUpload {  Message = ex.Message, Valid = false };
             }
 
 
             if (result.Length != 0 && result.Length <= 4194304)
             {
                 DataByteArr = result;
-                return new ResultUpload("", true); ;
+                return new ResultUpload("", true);
             }
             if (result.Length > 4194304)
             {
